@@ -1,0 +1,7 @@
+namespace sage_etaxfree.Objects
+{
+    public class GBCountryOfResidence
+    {
+        public int numericCode { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace sage_etaxfree.Objects
+{
+    public class GBNationality
+    {
+        public string icaoCode { get; set; }
+    }
+}
