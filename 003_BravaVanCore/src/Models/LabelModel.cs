@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using BravaVan.Core.Providers.SolusSaaS;
+using static BravaVan.Core.Providers.SolusSaaS;
 
 namespace BravaVan.Core.Models
 {
