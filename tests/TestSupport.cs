@@ -1,8 +1,5 @@
 using System.Net;
 using System.Net.Sockets;
-using Xunit;
-
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace BravaVan.Tests
 {
