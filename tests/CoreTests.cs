@@ -149,8 +149,7 @@ namespace BravaVan.Tests
             Assert.Contains("\"responseCode\":\"200\"", await onPrem.SendAllItems("JLD", "LOJA1", "[{\"articleId\":\"A9\"}]"));
             Assert.True(server.Articles["LOJA1"].ContainsKey("A9"));
 
-            server.Stop();
-            Assert.Equal("ERROR", (await onPrem.GetToken()).resultCode);
+            Assert.Equal("ERROR", (await new SolusOnPrem("http://127.0.0.1:1/dashboardWeb/common", "", "", "").GetToken()).resultCode);
         }
 
         [Fact]

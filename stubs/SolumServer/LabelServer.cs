@@ -52,13 +52,22 @@ namespace SolumServer
         public void Start()
         {
             listener.Start();
-            new Thread(() =>
+            listener.BeginGetContext(Accept, null);
+        }
+
+        private void Accept(IAsyncResult result)
+        {
+            HttpListenerContext context;
+            try
             {
-                while (listener.IsListening)
-                {
-                    try { Serve(listener.GetContext()); } catch (Exception) { }
-                }
-            }) { IsBackground = true }.Start();
+                context = listener.EndGetContext(result);
+                listener.BeginGetContext(Accept, null);
+            }
+            catch (Exception)
+            {
+                return; // stopped
+            }
+            Serve(context);
         }
 
         public void Stop() => listener.Close();
