@@ -15,8 +15,6 @@ using ADODB;
 using SmartFramework.Sage50c;
 
 
-using SmartFramework.Sage50c.InitApp;
-using SmartFramework.Sage50c.Controls;
 using SmartFramework.Sage50c.Interfaces;
 using SmartFramework.Sage50c.Helpers;
 using SmartFramework.Core.Models;
