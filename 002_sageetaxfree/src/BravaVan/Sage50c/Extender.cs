@@ -2,7 +2,6 @@ using S50cBL22;
 using SmartFramework.Core.Interfaces;
 using SmartFramework.Sage50c;
 using SmartFramework.Sage50c.Interfaces;
-using SmartFramework.Sage50c.Models.Internal;
 using BravaVan.Core;
 using BravaVan.Sage50c.Handlers;
 using System;

@@ -32,6 +32,36 @@ namespace Sage50c.ItemHandler
             SmartApp = smartApp;
         }
 
+        public void SetEventHandler(ExtenderEvents e)
+        {
+            myEvents = e;
+            myEvents.OnInitialize += myEvents_OnInitialize;
+            myEvents.OnLoad += myEvents_OnLoad;
+            myEvents.OnNew += myEvents_OnNew;
+            myEvents.OnSave += myEvents_OnSave;
+            myEvents.OnValidating += myEvents_OnValidating;
+            myEvents.OnDelete += myEvents_OnDelete;
+            myEvents.OnMenuItem += myEvents_OnMenuItem;
+            myEvents.OnDispose += myEvents_OnDispose;
+        }
+
+        /// <summary>
+        /// Adds the BravaVan menu to the item window.
+        /// </summary>
+        private void myEvents_OnInitialize(object Sender, ExtenderEventArgs e)
+        {
+            var menuItems = new ExtenderMenuItems();
+            var group = menuItems.Add("mniXItem", "BravaVan");
+            group.GroupType = ExtenderGroupType.gMenuGroup;
+            group.ChildItems.Add("itemActions", "Ações etiquetas");
+            group.ChildItems.Add("mniXItem2", "Portal Solum");
+            group.ChildItems.Add("mniXItem3", "Logs");
+
+            var result = new ExtendedPropertyList();
+            result.set_Value("ExtenderMenuItems", menuItems);
+            e.result.ResultData = result;
+        }
+
         /// <summary>
         /// Runs after the host saves the item; async void, so an exception thrown after the await
         /// is not seen by the caller.

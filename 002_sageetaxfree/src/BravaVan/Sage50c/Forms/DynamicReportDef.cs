@@ -3,6 +3,12 @@ using System.Collections.Generic;
 
 namespace BravaVan.Sage50c.Forms
 {
+    internal sealed class DynamicReportDef
+    {
+        public string Query { get; set; }
+        public int SageReportId { get; set; }
+    }
+
     internal static class DynamicReportStore
     {
         /// <summary>

@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SmartFramework.Core;
-using SmartFramework.Core.Enums;
-using SmartFramework.Core.Exceptions;
 using SmartFramework.Core.Extensions;
 using SmartFramework.Core.Utilities;
 using SmartFramework.Sage50c.EF;

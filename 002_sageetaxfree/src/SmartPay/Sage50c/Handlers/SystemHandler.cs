@@ -7,7 +7,6 @@ using S50cBO22;
 using S50cData22;
 using S50cDL22;
 using S50cDP22;
-using S50cRV22;
 using S50cSys22;
 using S50cUtil22;
 using SmartFramework.Sage50c.Controllers;
@@ -115,6 +114,54 @@ namespace SmartPay.Sage50c.Handlers
         public SystemHandler(SmartFramework.Sage50c.Interfaces.ISmartApp smartApp)
         {
             this.SmartApp = smartApp;
+        }
+
+        public void SetEventHandler(ExtenderSystemEvents e)
+        {
+            myEvents = e;
+            myEvents.OnInitialize += SystemEvents_OnInitialize;
+            myEvents.OnStartup += SystemEvents_OnStartup;
+            myEvents.OnMenuItem += SystemEvents_OnMenuItem;
+            myEvents.OnDispose += MyEvents_OnDispose;
+        }
+
+        /// <summary>
+        /// Keeps the host's windows, registers the POS functions and returns the ribbon menu.
+        /// </summary>
+        private void SystemEvents_OnStartup(object Sender, ExtenderEventArgs e)
+        {
+            var data = (ExtendedPropertyList)e.data;
+            GeneralChildWindow = (IChildWindow)data.get_Value("ChildWindow");
+            GeneralWorkspaceWindow = (IWorkspaceWindow)data.get_Value("WorkspaceWindow");
+            GeneralDialogWindow = (IDialogWindow)data.get_Value("DialogWindow");
+            GeneralUITransaction = (IUITransaction)data.get_Value("UITransactionManager");
+            GeneralUIMasterTable = (IUIMasterTable)data.get_Value("UIMasterTableManager");
+            GeneralUIMenu = (IUIMenu)data.get_Value("UIMenuManager");
+
+            string[,] functions =
+            {
+                { POSFunctionID_BRAVAVAN, LocalizedFunction_BRAVAVAN, ShortDescription_BRAVAVAN, LanguageID_BRAVAVAN },
+                { POSFunctionID_BRAVAVANFULL, LocalizedFunction_BRAVAVANFULL, ShortDescription_BRAVAVANFULL, LanguageID_BRAVAVANFULL },
+                { POSFunctionID_UPDATELABEL, LocalizedFunction_UPDATELABEL, ShortDescription_UPDATELABEL, LanguageID_UPDATELABEL },
+                { POSFunctionID_ACTIONSLABEL, LocalizedFunction_ACTIONSLABEL, ShortDescription_ACTIONSLABEL, LanguageID_ACTIONSLABEL },
+                { POSFunctionID_ASSIGN, LocalizedFunction_ASSIGN, ShortDescription_ASSIGN, LanguageID_ASSIGN },
+                { POSFunctionID_UNASSIGN, LocalizedFunction_UNASSIGN, ShortDescription_UNASSIGN, LanguageID_UNASSIGN },
+                { POSFunctionID_BLINK, LocalizedFunction_BLINK, ShortDescription_BLINK, LanguageID_BLINK },
+                { POSFunctionID_PRINT, LocalizedFunction_PRINT, ShortDescription_PRINT, LanguageID_PRINT }
+            };
+            var funcPOS = new FuncPOS(SmartApp);
+            var menuItems = new ExtenderMenuItems();
+            var group = menuItems.Add("BRAVAVAN.MENU", "BravaVan");
+            group.GroupType = ExtenderGroupType.gMenuGroup;
+            for (int i = 0; i < functions.GetLength(0); i++)
+            {
+                funcPOS.AddToSession(new FuncPOSClass { POSFunctionID = functions[i, 0], LocalizedFunction = functions[i, 1], LanguageID = functions[i, 3] });
+                group.ChildItems.Add(functions[i, 0], functions[i, 2]);
+            }
+
+            var result = new ExtendedPropertyList();
+            result.set_Value("ExtenderMenuItems", menuItems);
+            e.result.ResultData = result;
         }
 
         private void MyEvents_OnDispose()

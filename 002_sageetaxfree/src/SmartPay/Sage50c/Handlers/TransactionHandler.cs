@@ -40,6 +40,15 @@ namespace SmartPay.Sage50c.Handlers
             this.SmartApp = smartApp;
         }
 
+        public void SetHeaderEventsHandler(ExtenderEvents e)
+        {
+            headerEvents = e;
+            headerEvents.OnNew += HeaderEvents_OnNew;
+            headerEvents.OnSave += HeaderEvents_OnSave;
+            headerEvents.OnValidating += HeaderEvents_OnValidating;
+            headerEvents.OnMenuItem += HeaderEvents_OnMenuItem;
+        }
+
         /// <summary>
         /// A new document starts with no pending codes, so codes from an abandoned document are
         /// never marked used.
@@ -140,6 +149,8 @@ namespace SmartPay.Sage50c.Handlers
                 else
                 {
                     _transactionManager = new BSOItemTransactionClass { Transaction = TenderLineItemsUtility.Clean(itemTransaction) };
+                    _transactionManager.TransactionDetailRemoved += TransactionDetailRemoved;
+                    _transactionManager.TransactionAbort += TransactionAbort;
                 }
             }
             catch (Exception ex)

@@ -3,7 +3,6 @@ using S50cData22;
 using SmartFramework.Core.Models;
 using SmartFramework.Core.Utilities;
 using SmartFramework.Sage50c.Interfaces;
-using BravaVan.Core.Exceptions;
 using BravaVan.Core.Helpers;
 using BravaVan.Core.Interfaces;
 using BravaVan.Core.Providers;

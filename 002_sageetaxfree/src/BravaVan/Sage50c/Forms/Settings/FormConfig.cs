@@ -8,7 +8,6 @@ using S50cSys22;
 using S50cUtil22;
 using SmartFramework.Core.Localization;
 using SmartFramework.Core.Models;
-using SmartFramework.Core.Util;
 using SmartFramework.Sage50c;
 using SmartFramework.Sage50c.Extensions;
 using BravaVan.Core;
@@ -29,7 +28,7 @@ using Timer = System.Windows.Forms.Timer;
 
 namespace BravaVan.Sage50c.Forms.Settings
 {
-    public partial class FormConfig : Form, S50cBL22.IChildPanel
+    public partial class FormConfig : Form, S50cBL22.IChildPanel, ISettingsSave
     {
         public S50cBL22.IChildWindow childWindow { get; set; }
         public S50cBL22.IUITransaction uiTransactionManager;
@@ -386,6 +385,8 @@ namespace BravaVan.Sage50c.Forms.Settings
             result.SetPropertyIgnoreCase("Success", valid);
         }
 
+
+        public void SaveFromHost() => Save();
 
         public void Save()
         {

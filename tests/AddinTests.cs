@@ -1,0 +1,179 @@
+using BravaVan.Sage50c;
+using BravaVan.Sage50c.Forms;
+using BravaVan.Sage50c.Forms.Comm;
+using BravaVan.Sage50c.Forms.Logs;
+using BravaVan.Service;
+using S50cBL22;
+using S50cBO22;
+using S50cSys22;
+using Sage50c.ItemHandler;
+using SmartFramework.Sage50c;
+using SmartPay.Sage50c.Handlers;
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace BravaVan.Tests
+{
+    /// <summary>
+    /// The add-in as Sage starts it. The stand-in framework refuses the licence, so the entity
+    /// handlers are created and hooked here as the Extender would hook them behind it.
+    /// </summary>
+    public class AddinTests : IDisposable
+    {
+        private readonly SolumServer.LabelServer server;
+        private readonly Sample sample;
+        private readonly SmartApp app = new SmartApp();
+        private readonly Dialogs dialogs = new Dialogs();
+
+        public AddinTests()
+        {
+            string root;
+            (server, root) = Servers.StartLabelServer();
+            sample = new Sample(root);
+            GlobalSettings.Current = new GlobalSettings();
+            app.Init("", "BravaVanSage", "1", true, true, false, true, false, false, null, false);
+        }
+
+        public void Dispose()
+        {
+            foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
+            dialogs.Dispose();
+            server.Stop();
+            sample.Dispose();
+        }
+
+        internal static ExtendedPropertyList List(params (string key, object value)[] values)
+        {
+            var list = new ExtendedPropertyList();
+            foreach (var (key, value) in values) list.set_Value(key, value);
+            return list;
+        }
+
+        internal static ExtenderEventArgs Startup(ExtenderSystemEvents system) => system.RaiseOnStartup(List(
+            ("ChildWindow", new ChildWindow()), ("WorkspaceWindow", new WorkspaceWindow()), ("DialogWindow", new DialogWindow()),
+            ("UITransactionManager", new UITransaction()), ("UIMasterTableManager", new UIMasterTable()), ("UIMenuManager", new UIMenu())));
+
+        private ExtenderEvents ItemEvents()
+        {
+            var events = new ExtenderEvents();
+            new ItemHandler(app).SetEventHandler(events);
+            return events;
+        }
+
+        private ExtenderEvents TransactionEvents()
+        {
+            var events = new ExtenderEvents();
+            new TransactionHandler(app).SetHeaderEventsHandler(events);
+            return events;
+        }
+
+        private static ExtendedPropertyList Saving(string itemId, string shortDescription) =>
+            List(("Data", new Item { ItemID = itemId, ShortDescription = shortDescription }), ("IsNew", false), ("ForDeletion", false));
+
+        [Fact]
+        public void Start_RegistersPosFunctionsAndRibbon_RefusedLicenceHooksNoEntity()
+        {
+            var extender = new Extender();
+            var system = new ExtenderSystemEvents();
+            Assert.IsType<SystemHandler>(extender.SetExtenderSystemEventHandler(system));
+            var item = new ExtenderEvents();
+            extender.SetExtenderEventHandler("item", item);
+
+            var menu = (ExtenderMenuItems)Startup(system).result.ResultData.get_Value("ExtenderMenuItems");
+
+            var ids = new[] { "BRAVAVAN", "BRAVAVAN.FULL", "UPDATELABEL", "ACTIONSLABEL", "ASSIGNLABEL", "UNASSIGNLABEL", "BLINKLABEL", "BRAVAVAN.PRINT" };
+            Assert.Equal(ids, menu.Single().ChildItems.Select(c => c.Key));
+            Assert.Equal(ids, GlobalSettings.Current.SystemSettings.TillSession.Functions.Select(f => f.POSFunctionID));
+            Assert.False(extender.ValidConfig);
+            Assert.True(item.RaiseOnValidating(Saving("A001", "")).result.Success);
+        }
+
+        [Fact]
+        public void RibbonIds_OpenActionsAndPrintWindows()
+        {
+            var system = new ExtenderSystemEvents();
+            new Extender().SetExtenderSystemEventHandler(system);
+            Startup(system);
+
+            system.RaiseOnMenuItem("UPDATELABEL");
+            Assert.Single(Application.OpenForms.OfType<FormActions>());
+
+            LabelsForm print = null;
+            dialogs.On<LabelsForm>(f => print = f);
+            system.RaiseOnMenuItem("IMPRESSAO");
+            Assert.NotNull(print);
+        }
+
+        [Fact]
+        public void ItemSaved_SendsItemAndEans_LogsAndRecordsPrice()
+        {
+            ItemEvents().RaiseOnSave(Saving("A001", "Arroz 1kg"));
+            Dialogs.PumpUntil(() => sample.Rows("SELECT OtherValue FROM UX_SD_ExtraData WHERE EntityID = 'A001'").Count > 0);
+
+            Assert.Equal("Arroz 1kg", (string)server.Articles["LOJA1"]["A001"]["articleName"]);
+            Assert.Equal(2, server.Barcodes["LOJA1"]["A001"].Count);
+            Assert.Equal("Comunicação de Item [A001 - Arroz 1kg]", sample.Rows("SELECT Value FROM UX_SD_SyncLogs WHERE EntityID = 'A001'").Single()[0]);
+            Assert.Equal("1.29", sample.Rows("SELECT OtherValue FROM UX_SD_ExtraData WHERE EntityID = 'A001'").Single()[0]);
+        }
+
+        [Fact]
+        public void ItemSaved_RefusedBySupplier_ShowsError()
+        {
+            server.Password = "outra";
+            ItemEvents().RaiseOnSave(Saving("A001", "Arroz 1kg"));
+            Dialogs.PumpUntil(() => dialogs.Texts.Count > 0);
+
+            Assert.Equal("Erro ao gravar o artigo", dialogs.Texts.Single());
+            Assert.Empty(sample.Rows("SELECT * FROM UX_SD_ExtraData"));
+        }
+
+        [Fact]
+        public void ItemWithoutShortDescription_CannotBeSaved()
+        {
+            var events = ItemEvents();
+            var refused = events.RaiseOnValidating(Saving("A001", ""));
+            Assert.False(refused.result.Success);
+            Assert.Equal("P.f. preencha a descrição curta do artigo", refused.result.ResultMessage);
+            Assert.True(events.RaiseOnValidating(Saving("A001", "Arroz")).result.Success);
+        }
+
+        [Fact]
+        public void ItemMenu_OpensActionsAndLogsForTheLoadedItem()
+        {
+            var events = ItemEvents();
+            var menu = (ExtenderMenuItems)events.RaiseOnInitialize().result.ResultData.get_Value("ExtenderMenuItems");
+            Assert.Equal(new[] { "itemActions", "mniXItem2", "mniXItem3" }, menu.Single().ChildItems.Select(c => c.Key));
+            events.RaiseOnLoad(new Item { ItemID = "A002" });
+
+            events.RaiseOnMenuItem("itemActions");
+            Assert.Single(Application.OpenForms.OfType<FormActions>());
+
+            FormLogs logs = null;
+            dialogs.On<FormLogs>(f => logs = f);
+            events.RaiseOnMenuItem("mniXItem3");
+            Assert.Equal("Logs - Artigo A002", logs.Text);
+        }
+
+        [Fact]
+        public void PosIds_ReachTheirWindows()
+        {
+            var events = TransactionEvents();
+            foreach (var (id, type) in new[] { ("ACTIONSLABEL", typeof(FormActions)), ("BRAVAVAN", typeof(FormComm)), ("ASSIGNLABEL", typeof(FormAssignLabel)),
+                ("UNASSIGNLABEL", typeof(FormUnassignLabel)), ("BLINKLABEL", typeof(FormBlinkLabel)), ("BRAVAVAN.PRINT", typeof(LabelsForm)) })
+            {
+                Form opened = null;
+                dialogs.On<Form>(f => opened = f);
+                events.RaiseOnMenuItem(id);
+                Assert.IsType(type, opened);
+            }
+
+            dialogs.Texts.Clear();
+            events.RaiseOnMenuItem("BRAVAVAN.FULL");
+            Dialogs.PumpUntil(() => dialogs.Texts.Count > 0);
+            Assert.Equal("Artigos atualizados com sucesso!", dialogs.Texts.Last());
+            Assert.Equal(3, server.Articles["LOJA1"].Count);
+        }
+    }
+}
