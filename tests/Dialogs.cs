@@ -16,6 +16,8 @@ namespace BravaVan.Tests
     {
         public readonly List<string> Texts = new List<string>();
         public readonly List<Form> Seen = new List<Form>();
+        /// <summary>The button a message box gets (None: it is just closed).</summary>
+        public DialogResult Answer = DialogResult.None;
         private readonly List<Form> answered = new List<Form>();
         private readonly List<(Type type, Action<Form> act)> answers = new List<(Type, Action<Form>)>();
         private readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
@@ -29,6 +31,7 @@ namespace BravaVan.Tests
                 foreach (var box in boxes)
                 {
                     Texts.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                    if (Answer != DialogResult.None) box.DialogResult = Answer;
                     box.Close();
                 }
                 if (boxes.Count > 0) return;

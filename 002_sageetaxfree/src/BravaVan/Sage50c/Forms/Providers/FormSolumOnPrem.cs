@@ -55,6 +55,9 @@ namespace BravaVan.Sage50c.Forms.Providers
             public string Active { get; set; } = string.Empty; // Default value for non-nullable
             public string PriceLine { get; set; } = string.Empty; // Default value for non-nullable
             public string QuerySQL { get; set; } = string.Empty; // Default value for non-nullable
+            // Keeps the members only Solum SaaS stores have (NumberItemsBatch, ScriptsFolder), so
+            // saving an OnPrem store leaves the other stores of the shared JSON as they were.
+            [JsonExtensionData] public IDictionary<string, JToken> Others { get; set; }
         }
         public class Field
         {
@@ -835,7 +838,7 @@ namespace BravaVan.Sage50c.Forms.Providers
         /// </summary>
         private async void buttonTest_Click(object sender, EventArgs e)
         {
-            IProvider solus = new SolusOnPrem("http://192.168.80.136:9001/", "", "", "");
+            IProvider solus = new SolusOnPrem(URL.Text, "", "", "");
             (string, string) result = await solus.GetToken();
 
             string token = result.Item1;
