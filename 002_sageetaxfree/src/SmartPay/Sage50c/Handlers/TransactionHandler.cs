@@ -140,9 +140,9 @@ namespace SmartPay.Sage50c.Handlers
                     return;
                 }
 
-                // Success was set to true above, so this branch always returns and the else branch
-                // is never reached.
-                if ((bool)e.result.GetPropertyIgnoreCase<ExtendedEventResult>("Success"))
+                // A document that failed validation gets no transaction manager; one that passes gets
+                // it, so markdown codes (ApplyTag) can add their lines.
+                if (!(bool)e.result.GetPropertyIgnoreCase<ExtendedEventResult>("Success"))
                 {
                     return;
                 }
