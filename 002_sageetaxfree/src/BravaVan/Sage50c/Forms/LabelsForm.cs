@@ -130,16 +130,7 @@ namespace BravaVan.Sage50c.Forms
             try
             {
                 string tag = LabelStore.Issue(SmartApp, rule.Id, itemID, validUntil, copies);
-                string date = validUntil.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-                var request = new
-                {
-                    Tag = tag, ItemID = itemID, Copies = copies, ValidUntil = date,
-                    rule.LayoutType, LayoutID = rule.LayoutToUse, rule.PathToLayout, rule.Query,
-                    Parameters = new { ItemID = itemID, Barcode = tag, ValidUntil = date, RuleID = rule.TagId }
-                };
-                Directory.CreateDirectory(rule.PathToRequest);
-                string file = Path.Combine(rule.PathToRequest, tag + ".json");
-                File.WriteAllText(file, JsonConvert.SerializeObject(request, Formatting.Indented));
+                string file = WriteRequest(rule, tag, itemID, validUntil, copies);
                 PrintHookLogger.Info("Impressão " + tag + " artigo=" + itemID + " cópias=" + copies + " pedido=" + file);
                 MessageBox.Show("Código " + tag + " emitido.\nPedido de impressão: " + file, "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
@@ -148,6 +139,26 @@ namespace BravaVan.Sage50c.Forms
                 PrintHookLogger.Info("Impressão falhou: " + ex.Message);
                 MessageBox.Show(ex.Message, "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
+        }
+
+        /// <summary>
+        /// The print request for an issued code, named after it. The label's barcode is the code
+        /// and the item ("#TAG-ITEM"), the form the POS reads back (TransactionHandler.ApplyTag)
+        /// and the sample layout's preview shows.
+        /// </summary>
+        internal static string WriteRequest(LabelDef rule, string tag, string itemID, DateTime validUntil, int copies)
+        {
+            string date = validUntil.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            var request = new
+            {
+                Tag = tag, ItemID = itemID, Copies = copies, ValidUntil = date,
+                rule.LayoutType, LayoutID = rule.LayoutToUse, rule.PathToLayout, rule.Query,
+                Parameters = new { ItemID = itemID, Barcode = tag + "-" + itemID, ValidUntil = date, RuleID = rule.TagId }
+            };
+            Directory.CreateDirectory(rule.PathToRequest);
+            string file = Path.Combine(rule.PathToRequest, tag + ".json");
+            File.WriteAllText(file, JsonConvert.SerializeObject(request, Formatting.Indented));
+            return file;
         }
 
         private void btImport_Click(object sender, EventArgs e)
