@@ -230,6 +230,7 @@ namespace S50cBO22
         public short WarehouseID { get; set; }
         public int LineItemID { get; set; }
         public int LineItemSubID { get; set; }
+        public double UnitPrice { get; set; }
     }
 
     public class ItemTransaction

@@ -1,7 +1,7 @@
 -- Sample company for the Sage 50c stand-in (SQLite): three items on price line 1 with EANs,
 -- store 1 and the BravaVan settings for it (Solum SaaS on 127.0.0.1:8085, admin/admin, JLD/LOJA1).
 -- Load after schema.sql:  cat stubs/Sage50c/schema.sql stubs/Sage50c/sample.sql | sqlite3 "$SAGE50C_DB"
-INSERT OR REPLACE INTO PriceLine (PriceLineID, Description) VALUES (1, 'PVP 1');
+INSERT OR REPLACE INTO PriceLine (PriceLineID, Description, ShortDescription) VALUES (1, 'PVP 1', 'PVP 1');
 INSERT OR REPLACE INTO ConfStores (StoreID, Description) VALUES (1, 'Loja 1');
 INSERT OR REPLACE INTO Item (ItemID, Description, ShortDescription, BarCode, UnitOfSaleID, DtAlt, HrAlt) VALUES
   ('A001', 'Arroz carolino 1 kg', 'Arroz 1kg', '5601234000011', 'UN', '2024-01-10 00:00:00', 0.5),

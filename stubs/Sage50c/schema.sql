@@ -5,7 +5,7 @@ CREATE TABLE IF NOT EXISTS Item (ItemID TEXT PRIMARY KEY, Description TEXT, Shor
   DtAlt DATETIME, HrAlt REAL);
 CREATE TABLE IF NOT EXISTS ItemNames (ItemID TEXT, LanguageID TEXT, Description TEXT, ShortDescription TEXT,
   PRIMARY KEY (ItemID, LanguageID));
-CREATE TABLE IF NOT EXISTS PriceLine (PriceLineID INTEGER PRIMARY KEY, Description TEXT);
+CREATE TABLE IF NOT EXISTS PriceLine (PriceLineID INTEGER PRIMARY KEY, Description TEXT, ShortDescription TEXT);
 CREATE TABLE IF NOT EXISTS ItemSellingPrices (ItemID TEXT, PriceLineID INTEGER, SizeID INTEGER DEFAULT 0,
   ColorID INTEGER DEFAULT 0, UnitPrice REAL, TaxIncludedPrice REAL, DtAlt DATETIME,
   PRIMARY KEY (ItemID, PriceLineID, SizeID, ColorID));

@@ -154,7 +154,9 @@ namespace SmartFramework.Sage50c.Apps.SmartTOOLS
         readonly ISmartApp app;
         public Utilities(ISmartApp app) { this.app = app; }
 
-        /// <summary>The document line for an item brought in by a tag code; errorMessage when the item is unknown.</summary>
+        /// <summary>The document line for an item brought in by a tag code, its unit price discounted by the code's
+        /// markdown rule (tag row: discount type 1 %, 2 amount, 3 unit price; value; price line); errorMessage when
+        /// the item is unknown. The rule's tables are SQL Server's (LabelStore creates them there).</summary>
         public Core.Models.TagResponse GetAssociateTag(string tag, string itemId, out string errorMessage, double lineNumber,
             short warehouseId, bool taxIncluded, double quantity)
         {
@@ -166,10 +168,19 @@ namespace SmartFramework.Sage50c.Apps.SmartTOOLS
                 return new Core.Models.TagResponse();
             }
             errorMessage = null;
+            double price;
+            using (var connection = app.DTO.OpenConnection())
+            {
+                var rule = connection.QueryFirst("SELECT idType, value, idPriceLine FROM UX_SD_Tools_Header_Tag WHERE tag = @tag ORDER BY id", new { tag });
+                price = connection.ExecuteScalar<double>("SELECT " + (taxIncluded ? "TaxIncludedPrice" : "UnitPrice") + " FROM ItemSellingPrices WHERE ItemID = @itemId AND PriceLineID = @line",
+                    new { itemId, line = (int)Convert.ToInt32(rule.idPriceLine) });
+                double value = (double)Convert.ToDouble(rule.value);
+                switch ((int)Convert.ToInt32(rule.idType)) { case 2: price -= value; break; case 3: price = value; break; default: price *= 1 - value / 100; break; }
+            }
             return new Core.Models.TagResponse
             {
                 Success = true,
-                TagItemDetail = new ItemTransactionDetail { ItemID = item.ItemID, Description = item.Description, Quantity = quantity, WarehouseID = warehouseId, LineItemID = (int)lineNumber, LineItemSubID = 1 }
+                TagItemDetail = new ItemTransactionDetail { ItemID = item.ItemID, Description = item.Description, Quantity = quantity, WarehouseID = warehouseId, LineItemID = (int)lineNumber, LineItemSubID = 1, UnitPrice = Math.Round(price, 2) }
             };
         }
     }
