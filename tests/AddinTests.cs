@@ -72,7 +72,7 @@ namespace BravaVan.Tests
         private static ExtendedPropertyList Saving(string itemId, string shortDescription) =>
             List(("Data", new Item { ItemID = itemId, ShortDescription = shortDescription }), ("IsNew", false), ("ForDeletion", false));
 
-        [Fact]
+        [UiFact]
         public void Start_RegistersPosFunctionsAndRibbon_RefusedLicenceHooksNoEntity()
         {
             var extender = new Extender();
@@ -90,7 +90,7 @@ namespace BravaVan.Tests
             Assert.True(item.RaiseOnValidating(Saving("A001", "")).result.Success);
         }
 
-        [Fact]
+        [UiFact]
         public void RibbonIds_OpenActionsAndPrintWindows()
         {
             var system = new ExtenderSystemEvents();
@@ -106,7 +106,7 @@ namespace BravaVan.Tests
             Assert.NotNull(print);
         }
 
-        [Fact]
+        [UiFact]
         public void ItemSaved_SendsItemAndEans_LogsAndRecordsPrice()
         {
             ItemEvents().RaiseOnSave(Saving("A001", "Arroz 1kg"));
@@ -118,7 +118,7 @@ namespace BravaVan.Tests
             Assert.Equal("1.29", sample.Rows("SELECT OtherValue FROM UX_SD_ExtraData WHERE EntityID = 'A001'").Single()[0]);
         }
 
-        [Fact]
+        [UiFact]
         public void ItemSaved_RefusedBySupplier_ShowsError()
         {
             server.Password = "outra";
@@ -129,7 +129,7 @@ namespace BravaVan.Tests
             Assert.Empty(sample.Rows("SELECT * FROM UX_SD_ExtraData"));
         }
 
-        [Fact]
+        [UiFact]
         public void ItemWithoutShortDescription_CannotBeSaved()
         {
             var events = ItemEvents();
@@ -139,7 +139,7 @@ namespace BravaVan.Tests
             Assert.True(events.RaiseOnValidating(Saving("A001", "Arroz")).result.Success);
         }
 
-        [Fact]
+        [UiFact]
         public void ItemMenu_OpensActionsAndLogsForTheLoadedItem()
         {
             var events = ItemEvents();
@@ -156,7 +156,7 @@ namespace BravaVan.Tests
             Assert.Equal("Logs - Artigo A002", logs.Text);
         }
 
-        [Fact]
+        [UiFact]
         public void PosIds_ReachTheirWindows()
         {
             var events = TransactionEvents();

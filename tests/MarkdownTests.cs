@@ -47,7 +47,7 @@ namespace BravaVan.Tests
         /// connection string are refused by LabelStore itself. Each refusal is the window's message.
         /// The rule is put in before the window shows: Mono's grid fails when a row is typed into it.
         /// </summary>
-        [Fact]
+        [UiFact]
         public void LabelsWindow_LoadsPriceLines_ShowsTheDatabaseRefusals()
         {
             var window = new LabelsForm(app);
@@ -70,7 +70,7 @@ namespace BravaVan.Tests
                 "A ligação à base de dados ainda não está pronta.", "SQLite error\r\nno such table: UX_SD_RepoItems" }, dialogs.Texts);
         }
 
-        [Fact]
+        [UiFact]
         public void Issue_ChecksRuleAndItem_ThenSqliteRefuses_PrintRequestCarriesCodeAndItem()
         {
             Assert.Equal("Grave a regra antes de imprimir.", Refused(() => LabelStore.Issue(app, 0, "A001", DateTime.Today, 1)));
@@ -88,7 +88,7 @@ namespace BravaVan.Tests
                 .Select(k => ((Newtonsoft.Json.Linq.JValue)request.SelectToken(k)).Value));
         }
 
-        [Fact]
+        [UiFact]
         public void LayoutTypes_AndDiscountCaptions()
         {
             Assert.Equal(new[] { "card", "card", "list", "list", "label", "label" }, new[] { "Card list", "CRD", " lst ", "List", "lbl", null }.Select(LabelStore.NormalizeType));
@@ -102,7 +102,7 @@ namespace BravaVan.Tests
         /// stops at LabelStore.IsTag on SQLite and adds no line. GetAssociateTag, called as ApplyTag calls it,
         /// prices the line from the code's rule (its tag row, made here as SQL Server holds it) and the item.
         /// </summary>
-        [Fact]
+        [UiFact]
         public void PosMarkdownCode_ValidatedSaleGetsManager_SqliteStopsAtIsTag_LineIsDiscounted()
         {
             var events = new ExtenderEvents();
@@ -132,7 +132,7 @@ namespace BravaVan.Tests
             }
         }
 
-        [Fact]
+        [UiFact]
         public void ReportHostData_ServesLicenceCompanyAndCurrent_IgnoresOtherIds()
         {
             var settings = app.Engine.SystemSettings;
@@ -149,7 +149,7 @@ namespace BravaVan.Tests
             Assert.Equal(0, none.Count);
         }
 
-        [Fact]
+        [UiFact]
         public void CountryCodes_CreateStopsAtIf_UpdateMarksGbrEligible()
         {
             var codes = new sage_etaxfree.SQL.CountryCodes(app);

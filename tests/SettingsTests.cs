@@ -96,7 +96,7 @@ namespace BravaVan.Tests
             Get<Button>("btSQL").PerformClick();
         }
 
-        [Fact]
+        [UiFact]
         public void SystemInfo_ShowsBravaVanPage_HostValidatesAndSaves()
         {
             Open();
@@ -116,7 +116,7 @@ namespace BravaVan.Tests
             Assert.Equal("JLD2", (string)Stores().Single()["Company"]);
         }
 
-        [Fact]
+        [UiFact]
         public void FormConfig_ListsStores_OpensConfiguredStoreOnItsProvider_AsksForStoreAndProvider()
         {
             Open();
@@ -141,7 +141,7 @@ namespace BravaVan.Tests
             Assert.Null(Page<FormSolumSaaS>());
         }
 
-        [Fact]
+        [UiFact]
         public void SaaS_LoadsSavedStore_PriceLines_DefaultMap_AndReset()
         {
             Open();
@@ -166,7 +166,7 @@ namespace BravaVan.Tests
             Assert.Equal(39, Map.Length);
         }
 
-        [Fact]
+        [UiFact]
         public void SaaS_QueryEditor_RunsTheQuery_KeyColumn_GravarFillsTheGrid()
         {
             Open();
@@ -186,7 +186,7 @@ namespace BravaVan.Tests
             Assert.StartsWith("select I.ItemID as ItemID, I.BarCode", (string)store["QuerySQL"]);
         }
 
-        [Fact]
+        [UiFact]
         public void SaaS_TestConnection_FillsFieldNames_BadCredentialsShowError()
         {
             Open();
@@ -199,7 +199,7 @@ namespace BravaVan.Tests
             Assert.Equal("Erro ao conectar o serviço Solum SaaS. Verifique as credenciais.", Click(Get<Button>("buttonTest")));
         }
 
-        [Fact]
+        [UiFact]
         public void SaaS_Save_UpdatesStore_AppendsNewOne_PasswordEncrypted()
         {
             Open();
@@ -223,7 +223,7 @@ namespace BravaVan.Tests
             Assert.Empty(dialogs.Texts);
         }
 
-        [Fact]
+        [UiFact]
         public void Save_WithoutSettingsRow_WritesTheFirstOne()
         {
             sample.Execute("DELETE FROM ConfGeneric");
@@ -240,7 +240,7 @@ namespace BravaVan.Tests
             Assert.Equal("LOJA1", (string)store["StoreCode"]);
         }
 
-        [Fact]
+        [UiFact]
         public void OnPrem_DefaultMap_Reset_QueryEditor_Validation()
         {
             Open();
@@ -269,7 +269,7 @@ namespace BravaVan.Tests
             Assert.Equal(new[] { "STORE_CODE=Store_Code", "ARTICLE_ID=ItemID", "BARCODE=" }, Map.Take(3));
         }
 
-        [Fact]
+        [UiFact]
         public void OnPrem_TestButton_TestsTheTypedUrl()
         {
             var (stopped, stoppedRoot) = Servers.StartLabelServer();
@@ -284,7 +284,7 @@ namespace BravaVan.Tests
             Assert.Equal("Erro ao conectar o serviço Solum OnPrem. Verifique a URL.", Click(Get<Button>("buttonTest")));
         }
 
-        [Fact]
+        [UiFact]
         public void OnPrem_Save_AppendsAndUpdates_KeepsTheOtherStores_OpensOnItsProvider()
         {
             Open();
