@@ -140,7 +140,9 @@ namespace S50cBL22
     /// <summary>The host's child window; it keeps what it is given (drawing is the host's).</summary>
     public class ChildWindow : IChildWindow
     {
-        public IChildWindow GetNewInstance() => new ChildWindow();
+        /// <summary>The window GetNewInstance last made (the one the add-in fills).</summary>
+        public ChildWindow NewInstance { get; private set; }
+        public IChildWindow GetNewInstance() => NewInstance = new ChildWindow();
         public string Caption { get; set; }
         public string IDFieldCaption { get; set; }
         public bool SearchButtonVisible { get; set; }
@@ -165,7 +167,12 @@ namespace S50cBL22
     public class DialogWindow : IDialogWindow { }
     public class UITransaction : IUITransaction { }
     public class UIMenu : IUIMenu { }
-    public class UIMasterTable : IUIMasterTable { public void ShowItem(string itemId) { } }
+    /// <summary>Keeps the items whose window it was asked to open.</summary>
+    public class UIMasterTable : IUIMasterTable
+    {
+        public List<string> ShownItems { get; } = new List<string>();
+        public void ShowItem(string itemId) => ShownItems.Add(itemId);
+    }
 
     /// <summary>Quick search: the host would show a list; here the choice is the host's
     /// GlobalSettings.QuickSearchAnswer (null = cancelled).</summary>

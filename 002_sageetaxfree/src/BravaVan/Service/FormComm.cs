@@ -288,6 +288,9 @@ namespace BravaVan.Service
 
         private void FormComm_Load(object sender, EventArgs e)
         {
+            // Mono raises Load again when Comunicar shows the hidden dialog back (its handle went
+            // with the modal loop); the grid is filled once, or the send loop meets its stores twice.
+            if (gridStores.Columns.Count > 0) return;
             // Cria uma coluna de checkboxes
             DataGridViewCheckBoxColumn checkBoxColumn = new DataGridViewCheckBoxColumn();
             this.gridStores.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
