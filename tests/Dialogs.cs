@@ -24,12 +24,6 @@ namespace BravaVan.Tests
 
         public Dialogs()
         {
-            // Mono's WindowsFormsSynchronizationContext posts every await back through one static
-            // control, made on the first thread that opened a window; a test class the runner
-            // starts on another thread would wait for ever. The job's awaits come back here.
-            var control = new Control();
-            control.CreateControl();
-            typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, control);
             timer.Tick += (s, e) =>
             {
                 var open = Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList();

@@ -130,7 +130,7 @@ namespace BravaVan.Tests
 
         private Action Click(FormActions actions, string button) => () => Dialogs.Find<Button>(actions, button).PerformClick();
 
-        [Fact]
+        [UiFact]
         public void Comunicar_AllItemsOfTheCheckedStores_InBatchesWithEansLogsAndPrices()
         {
             // A second active store, left unchecked in the window.
@@ -157,7 +157,7 @@ namespace BravaVan.Tests
             Assert.Equal(new[] { "1.29", "7.99", "3.49" }, Column("SELECT OtherValue FROM UX_SD_ExtraData WHERE Key1 = 'PRICE' AND Key2 = '1' ORDER BY EntityID"));
         }
 
-        [Fact]
+        [UiFact]
         public void Comunicar_OneTypedItem_SendsItWithItsEans()
         {
             string description = null;
@@ -177,7 +177,7 @@ namespace BravaVan.Tests
             Assert.Equal(new[] { "7.99" }, Column("SELECT OtherValue FROM UX_SD_ExtraData"));
         }
 
-        [Fact]
+        [UiFact]
         public void Comunicar_ItemPickedWithTheSearch_OnTheTouchTill()
         {
             GlobalSettings.Current.QuickSearchAnswer = "A003";
@@ -195,7 +195,7 @@ namespace BravaVan.Tests
             Assert.Equal(new[] { "3.49" }, Column("SELECT OtherValue FROM UX_SD_ExtraData WHERE EntityID = 'A003'"));
         }
 
-        [Fact]
+        [UiFact]
         public void Comunicar_Alteracoes_SqlServerFilterStopsOnSQLite()
         {
             // "Alterações" appends SQL Server's change filter: SQLite stops the query at
@@ -208,7 +208,7 @@ namespace BravaVan.Tests
             Assert.Empty(sample.Rows("SELECT * FROM UX_SD_ExtraData"));
         }
 
-        [Fact]
+        [UiFact]
         public void Comunicar_ItemIdWithNoItem_FindsNoDescription_AndSendsTheWholeStore()
         {
             string description = null;
@@ -225,7 +225,7 @@ namespace BravaVan.Tests
             Assert.Equal(3, server.Articles["LOJA1"].Count);
         }
 
-        [Fact]
+        [UiFact]
         public void BackOffice_ChildWindow_MenuOptions()
         {
             StartBackOffice();
@@ -257,7 +257,7 @@ namespace BravaVan.Tests
             Assert.True(comm.IsDisposed);
         }
 
-        [Fact]
+        [UiFact]
         public void FullUpdate_WorkstationStore_SendsPricesAndRecordsThem()
         {
             SaleEvents().RaiseOnMenuItem("BRAVAVAN.FULL");
@@ -269,7 +269,7 @@ namespace BravaVan.Tests
             Assert.Equal(new[] { "1.29", "7.99", "3.49" }, Column("SELECT OtherValue FROM UX_SD_ExtraData WHERE Key2 = '1' ORDER BY EntityID"));
         }
 
-        [Fact]
+        [UiFact]
         public void FullUpdate_CompanyWithoutBravaVanSettings_ShowsItsMessage()
         {
             sample.Execute("DELETE FROM ConfGeneric");
@@ -280,7 +280,7 @@ namespace BravaVan.Tests
             Assert.Empty(server.Articles);
         }
 
-        [Fact]
+        [UiFact]
         public void Actions_EachButtonOpensItsWindowForTheItem()
         {
             StartBackOffice();
@@ -294,7 +294,7 @@ namespace BravaVan.Tests
             Assert.NotNull(Opens<LabelsForm>(actions, "btPrint", f => f.Text));
         }
 
-        [Fact]
+        [UiFact]
         public void LabelWindows_LinkBlinkUnlink_AtTheLabelServer()
         {
             server.Articles["LOJA1"] = new Dictionary<string, JObject> { ["A001"] = new JObject { ["articleName"] = "Arroz 1kg" } };
@@ -315,7 +315,7 @@ namespace BravaVan.Tests
             Assert.Equal(new[] { "ASSIGN", "BLINK", "UNASSIGN", "BLINK" }, Column("SELECT Key1 FROM UX_SD_SyncLogs WHERE EntityID = 'A001' ORDER BY ID"));
         }
 
-        [Fact]
+        [UiFact]
         public void AssignLabel_Refused_ShowsTheSuppliersAnswer()
         {
             Assert.Equal("{\"responseCode\":\"400\",\"responseMessage\":\"Article not found\"}",
@@ -327,7 +327,7 @@ namespace BravaVan.Tests
             Assert.Equal("Falha ao obter o token: 401", LabelAction<FormUnassignLabel>(() => SaleEvents().RaiseOnMenuItem("UNASSIGNLABEL"), "L1"));
         }
 
-        [Fact]
+        [UiFact]
         public void LabelWindows_EmptyLabelCode_IsRefused()
         {
             Assert.Equal("Indique o código da etiqueta.", LabelAction<FormAssignLabel>(() => SaleEvents().RaiseOnMenuItem("ASSIGNLABEL"), " ", "A001"));
@@ -338,7 +338,7 @@ namespace BravaVan.Tests
             Assert.Empty(sample.Rows("SELECT * FROM UX_SD_SyncLogs"));
         }
 
-        [Fact]
+        [UiFact]
         public void Logs_AllOfThem_AndOneItems_NewestFirst()
         {
             sample.Execute("INSERT INTO UX_SD_SyncLogs (Entity, EntityID, Key1, Key2, Value, DtAlt) VALUES " +
