@@ -20,29 +20,8 @@ namespace BravaVan.Tests
     /// The add-in as Sage starts it. The stand-in framework refuses the licence, so the entity
     /// handlers are created and hooked here as the Extender would hook them behind it.
     /// </summary>
-    public class AddinTests : IDisposable
+    public class AddinTests : AddinTest
     {
-        private readonly SolumServer.LabelServer server;
-        private readonly Sample sample;
-        private readonly SmartApp app = new SmartApp();
-        private readonly Dialogs dialogs = new Dialogs();
-
-        public AddinTests()
-        {
-            string root;
-            (server, root) = Servers.StartLabelServer();
-            sample = new Sample(root);
-            GlobalSettings.Current = new GlobalSettings();
-            app.Init("", "BravaVanSage", "1", true, true, false, true, false, false, null, false);
-        }
-
-        public void Dispose()
-        {
-            foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
-            dialogs.Dispose();
-            server.Stop();
-            sample.Dispose();
-        }
 
         internal static ExtendedPropertyList List(params (string key, object value)[] values)
         {

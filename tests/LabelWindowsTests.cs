@@ -24,33 +24,17 @@ namespace BravaVan.Tests
     /// sale) and from the host's start (the back office's child window). "Portal Solum" opens a
     /// browser through Process.Start and is left out.
     /// </summary>
-    public class LabelWindowsTests : IDisposable
+    public class LabelWindowsTests : AddinTest
     {
         private const string Ok = "{\"responseCode\":\"200\",\"responseMessage\":\"SUCCESS\"}";
-        private readonly SolumServer.LabelServer server;
-        private readonly Sample sample;
-        private readonly SmartApp app = new SmartApp();
-        private readonly Dialogs dialogs = new Dialogs();
         // Closes the message boxes a window shows while dialogs runs the test's action on it (a
         // WinForms timer does not tick inside its own handler).
         private readonly Dialogs boxes = new Dialogs();
 
-        public LabelWindowsTests()
+        public override void Dispose()
         {
-            string root;
-            (server, root) = Servers.StartLabelServer();
-            sample = new Sample(root);
-            GlobalSettings.Current = new GlobalSettings();
-            app.Init("", "BravaVanSage", "1", true, true, false, true, false, false, null, false);
-        }
-
-        public void Dispose()
-        {
-            foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
-            dialogs.Dispose();
             boxes.Dispose();
-            server.Stop();
-            sample.Dispose();
+            base.Dispose();
         }
 
         private static string Text(Form form, string name) => Dialogs.Find<Control>(form, name).Text;

@@ -15,29 +15,8 @@ namespace BravaVan.Tests
     /// Markdown labels (LabelsForm over LabelStore), POS markdown codes, report host data and the tax-free
     /// country table, on the SQLite stand-in: what runs is checked, and where SQL Server's dialect stops a job.
     /// </summary>
-    public class MarkdownTests : IDisposable
+    public class MarkdownTests : AddinTest
     {
-        private readonly SolumServer.LabelServer server;
-        private readonly Sample sample;
-        private readonly SmartApp app = new SmartApp();
-        private readonly Dialogs dialogs = new Dialogs();
-
-        public MarkdownTests()
-        {
-            string root;
-            (server, root) = Servers.StartLabelServer();
-            sample = new Sample(root);
-            GlobalSettings.Current = new GlobalSettings();
-            app.Init("", "BravaVanSage", "1", true, true, false, true, false, false, null, false);
-        }
-
-        public void Dispose()
-        {
-            foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
-            dialogs.Dispose();
-            server.Stop();
-            sample.Dispose();
-        }
 
         private static string Refused(Action action) => Assert.ThrowsAny<Exception>(action).Message;
 

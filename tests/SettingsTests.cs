@@ -19,32 +19,15 @@ namespace BravaVan.Tests
     /// (behind the licence: the handler is hooked here as the Extender would). The sample company
     /// has Loja 1 on Solum SaaS; Loja 2 is added unconfigured.
     /// </summary>
-    public class SettingsTests : IDisposable
+    public class SettingsTests : AddinTest
     {
-        private readonly SolumServer.LabelServer server;
-        private readonly string root;
-        private readonly Sample sample;
-        private readonly SmartApp app = new SmartApp();
-        private readonly Dialogs dialogs = new Dialogs();
         private readonly ExtenderEvents events = new ExtenderEvents();
         private SettingsPanel panel;
 
         public SettingsTests()
         {
-            (server, root) = Servers.StartLabelServer();
-            sample = new Sample(root);
             sample.Execute("INSERT INTO ConfStores (StoreID, Description) VALUES (2, 'Loja 2')");
-            GlobalSettings.Current = new GlobalSettings();
-            app.Init("", "BravaVanSage", "1", true, true, false, true, false, false, null, false);
             new SystemInfoHandler(app).SetEventHandler(events);
-        }
-
-        public void Dispose()
-        {
-            foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
-            dialogs.Dispose();
-            server.Stop();
-            sample.Dispose();
         }
 
         /// <summary>The host opens its parameters window: it takes the child panel and sizes it.</summary>
