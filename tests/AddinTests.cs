@@ -62,8 +62,9 @@ namespace BravaVan.Tests
 
             var menu = (ExtenderMenuItems)Startup(system).result.ResultData.get_Value("ExtenderMenuItems");
 
+            // The ribbon lists the ids the back office opens; the till gets all eight.
+            Assert.Equal(new[] { "BRAVAVAN", "UPDATELABEL", "BRAVAVAN.PRINT" }, menu.Single().ChildItems.Select(c => c.Key));
             var ids = new[] { "BRAVAVAN", "BRAVAVAN.FULL", "UPDATELABEL", "ACTIONSLABEL", "ASSIGNLABEL", "UNASSIGNLABEL", "BLINKLABEL", "BRAVAVAN.PRINT" };
-            Assert.Equal(ids, menu.Single().ChildItems.Select(c => c.Key));
             Assert.Equal(ids, GlobalSettings.Current.SystemSettings.TillSession.Functions.Select(f => f.POSFunctionID));
             Assert.False(extender.ValidConfig);
             Assert.True(item.RaiseOnValidating(Saving("A001", "")).result.Success);

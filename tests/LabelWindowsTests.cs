@@ -215,30 +215,32 @@ namespace BravaVan.Tests
             StartBackOffice();
             Dialogs.Find<Button>(ItemActions("A002"), "btComm").PerformClick();
 
-            var window = ((ChildWindow)SystemHandler.GeneralChildWindow).NewInstance;
-            var comm = Assert.IsType<FormComm>(window.Panel);
-            Assert.Equal("Actualizar Etiquetas Eletrónicas", window.Caption);
-            Assert.Equal(new[] { "OptionComm", "OptionExit", "xOpcoes" }, window.MenuItems.Select(m => m.Key));
-            Assert.Equal(new[] { "Artigos", "Portal Solum", "Logs" }, window.MenuItems[2].ChildItems.Select(m => m.Caption));
-            Assert.Equal(EditStateType.edsNew, window.EditState);
-            Assert.True(comm.Visible);
+            // Sage's window: the caption, FormComm inside it and its menu items as a tool strip.
+            var window = Application.OpenForms.Cast<Form>().Single(f => f.Text == "Actualizar Etiquetas Eletrónicas");
+            var comm = window.Controls.OfType<FormComm>().Single();
+            var strip = window.Controls.OfType<ToolStrip>().Single();
+            Assert.Equal(new[] { "Comunicar", "Cancelar", "Opções" }, strip.Items.Cast<ToolStripItem>().Select(i => i.Text));
+            var options = ((ToolStripDropDownButton)strip.Items[2]).DropDownItems;
+            Assert.Equal(new[] { "Artigos", "Portal Solum", "Logs" }, options.Cast<ToolStripItem>().Select(i => i.Text));
             Assert.Equal("A002", Text(comm, "txtItemID"));
 
-            Assert.True(comm.OnMenuItem("OptionItem"));
+            options[0].PerformClick();
             Assert.Equal(new[] { "A002" }, ((UIMasterTable)SystemHandler.GeneralUIMasterTable).ShownItems);
 
-            comm.OnMenuItem("OptionComm");
+            strip.Items[0].PerformClick();
             Assert.Equal("Artigo actulaizado com sucesso!", Answer());
             Assert.Equal(new[] { "A002" }, server.Articles["LOJA1"].Keys);
+            Assert.Equal(new[] { "7.99" }, Column("SELECT OtherValue FROM UX_SD_ExtraData"));
 
             string logs = null;
             dialogs.On<FormLogs>(f => logs = f.Text + ": " + Dialogs.Find<DataGridView>(f, "gridLogs").Rows.Count);
-            comm.OnMenuItem("OptionLogs");
+            options[2].PerformClick();
             Dialogs.PumpUntil(() => logs != null);
             Assert.Equal("Logs: 1", logs);
 
-            comm.OnMenuItem("OptionExit");
+            strip.Items[1].PerformClick();
             Assert.True(comm.IsDisposed);
+            Assert.False(window.Visible);
         }
 
         [UiFact]

@@ -137,7 +137,8 @@ namespace S50cBL22
         void Show();
     }
 
-    /// <summary>The host's child window; it keeps what it is given (drawing is the host's).</summary>
+    /// <summary>The host's child window: a window with the caption, the panel inside it and the
+    /// menu items as a tool strip whose items go to the panel's OnMenuItem.</summary>
     public class ChildWindow : IChildWindow
     {
         /// <summary>The window GetNewInstance last made (the one the add-in fills).</summary>
@@ -153,9 +154,39 @@ namespace S50cBL22
         public EditStateType EditState { get; set; }
         public IChildPanel Panel { get; private set; }
         public void Init(IChildPanel panel) => Panel = panel;
-        public void SetClientArea(int width, int height) { }
+        /// <summary>Twips, 15 to the pixel.</summary>
+        public void SetClientArea(int width, int height) => clientArea = new System.Drawing.Size(width / 15, height / 15);
         public void CenterOnScreen() { }
-        public void Show() { }
+        private System.Drawing.Size clientArea;
+
+        public void Show()
+        {
+            var window = new Form { Text = Caption, StartPosition = FormStartPosition.CenterScreen };
+            var strip = new ToolStrip();
+            foreach (var item in MenuItems ?? new ExtenderMenuItems())
+            {
+                if (item.ChildItems.Count == 0)
+                {
+                    strip.Items.Add(item.Caption, null, Pressed(item));
+                    continue;
+                }
+                var group = new ToolStripDropDownButton(item.Caption);
+                foreach (var child in item.ChildItems) group.DropDownItems.Add(child.Caption, null, Pressed(child));
+                strip.Items.Add(group);
+            }
+            var panel = (Form)Panel;
+            panel.TopLevel = false;
+            panel.FormBorderStyle = FormBorderStyle.None;
+            panel.Dock = DockStyle.Fill;
+            panel.Disposed += (s, e) => window.Close();
+            window.Controls.Add(panel);
+            window.Controls.Add(strip);
+            window.ClientSize = new System.Drawing.Size(clientArea.Width, clientArea.Height + strip.Height);
+            panel.Show();
+            window.Show();
+        }
+
+        private EventHandler Pressed(ExtenderMenuItem item) => (s, e) => Panel.OnMenuItem(item.Key);
     }
 
     public interface IWorkspaceWindow { }

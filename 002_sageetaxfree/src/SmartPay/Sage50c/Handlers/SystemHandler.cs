@@ -149,6 +149,8 @@ namespace SmartPay.Sage50c.Handlers
                 { POSFunctionID_BLINK, LocalizedFunction_BLINK, ShortDescription_BLINK, LanguageID_BLINK },
                 { POSFunctionID_PRINT, LocalizedFunction_PRINT, ShortDescription_PRINT, LanguageID_PRINT }
             };
+            // The POS session gets every function; the ribbon only the ids SystemEvents_OnMenuItem opens.
+            string[] ribbon = { POSFunctionID_BRAVAVAN, POSFunctionID_UPDATELABEL, POSFunctionID_PRINT };
             var funcPOS = new FuncPOS(SmartApp);
             var menuItems = new ExtenderMenuItems();
             var group = menuItems.Add("BRAVAVAN.MENU", "BravaVan");
@@ -156,7 +158,8 @@ namespace SmartPay.Sage50c.Handlers
             for (int i = 0; i < functions.GetLength(0); i++)
             {
                 funcPOS.AddToSession(new FuncPOSClass { POSFunctionID = functions[i, 0], LocalizedFunction = functions[i, 1], LanguageID = functions[i, 3] });
-                group.ChildItems.Add(functions[i, 0], functions[i, 2]);
+                if (Array.IndexOf(ribbon, functions[i, 0]) >= 0)
+                    group.ChildItems.Add(functions[i, 0], functions[i, 2]);
             }
 
             var result = new ExtendedPropertyList();
