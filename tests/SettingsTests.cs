@@ -255,15 +255,13 @@ namespace BravaVan.Tests
         [UiFact]
         public void OnPrem_TestButton_TestsTheTypedUrl()
         {
-            var (stopped, stoppedRoot) = Servers.StartLabelServer();
-            stopped.Stop();
-
             Open();
             Choose("cbStores", "Loja 2");
             Choose("cbProvider", "Solum OnPrem");
             Fill("URL", root + "/dashboardWeb/common");
             Assert.Equal("URL testada com sucesso.", Click(Get<Button>("buttonTest")));
-            Fill("URL", stoppedRoot + "/dashboardWeb/common");
+            // A wrong path: the server answers 404.
+            Fill("URL", root + "/dashboardWeb/outra");
             Assert.Equal("Erro ao conectar o serviço Solum OnPrem. Verifique a URL.", Click(Get<Button>("buttonTest")));
         }
 

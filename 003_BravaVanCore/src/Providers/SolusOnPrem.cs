@@ -24,7 +24,8 @@ namespace BravaVan.Core.Providers
                 using (var http = new HttpClient())
                 {
                     var response = await http.GetAsync(CommonUrl);
-                    return ("OK", ((int)response.StatusCode).ToString());
+                    var status = ((int)response.StatusCode).ToString();
+                    return response.IsSuccessStatusCode ? ("OK", status) : ("ERROR", status);
                 }
             }
             catch (Exception ex)

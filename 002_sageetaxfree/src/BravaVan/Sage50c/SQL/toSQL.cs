@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Dapper;
 using S50cData22;
 using SmartFramework.Sage50c.Interfaces;
 
@@ -23,11 +24,6 @@ namespace BravaVan.Sage50c.SQL
             public string Value { get; set; }
         }
 
-        private static string EscapeSql(string value)
-        {
-            return value?.Replace("'", "''");
-        }
-
         /// <summary>
         /// Upsert on UX_SD_ExtraData keyed on (Key1, Key2, EntityID, Entity); false on any error.
         /// </summary>
@@ -46,13 +42,24 @@ namespace BravaVan.Sage50c.SQL
 
                 var rs = SmartApp.Engine.DataManager.MainProvider.ExecuteSelect(SQL);
 
-                var strsql = "INSERT INTO UX_SD_ExtraData (key1,key2,EntityID,Entity,Value,OtherValue,DtAlt,UserAlt,WorkstationID, SessionID) values ('" + EscapeSql(Key1) + "','" + EscapeSql(Key2) + "','" + EscapeSql(EntityID) + "','" + EscapeSql(Entity) + "','" + EscapeSql(Value) + "','" + EscapeSql(OtherValue) + "','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + SmartApp.Engine.SystemSettings.User.UserID.ToString() + "','" + SmartApp.Engine.SystemSettings.WorkstationInfo.WorkstationID.ToString() + "','" + SmartApp.Engine.SystemSettings.TillSession.SessionID.ToString() + "')";
+                var settings = SmartApp.Engine.SystemSettings;
+                var strsql = "INSERT INTO UX_SD_ExtraData (Key1, Key2, EntityID, Entity, Value, OtherValue, DtAlt, UserAlt, WorkstationID, SessionID) VALUES (@Key1, @Key2, @EntityID, @Entity, @Value, @OtherValue, @DtAlt, @UserAlt, @WorkstationID, @SessionID)";
                 if (!rs.EOF)
                 {
-                    strsql = "UPDATE UX_SD_ExtraData SET Value = '" + EscapeSql(Value) + "', OtherValue = '" + EscapeSql(OtherValue) + "', DtAlt = '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', UserAlt = '" + SmartApp.Engine.SystemSettings.User.UserID.ToString() + "', WorkstationID = '" + SmartApp.Engine.SystemSettings.WorkstationInfo.WorkstationID.ToString() + "', SessionID = '" + SmartApp.Engine.SystemSettings.TillSession.SessionID.ToString() + "' WHERE key1 = '" + EscapeSql(Key1) + "' AND key2 = '" + EscapeSql(Key2) + "' AND EntityID = '" + EscapeSql(EntityID) + "' AND Entity = '" + EscapeSql(Entity) + "'";
+                    strsql = "UPDATE UX_SD_ExtraData SET Value = @Value, OtherValue = @OtherValue, DtAlt = @DtAlt, UserAlt = @UserAlt, WorkstationID = @WorkstationID, SessionID = @SessionID WHERE Key1 = @Key1 AND Key2 = @Key2 AND EntityID = @EntityID AND Entity = @Entity";
                 }
 
-                SmartApp.Engine.DataManager.MainProvider.Execute(strsql);
+                using (var connection = SmartApp.DTO.OpenConnection())
+                {
+                    connection.Execute(strsql, new
+                    {
+                        Key1, Key2, EntityID, Entity, Value, OtherValue,
+                        DtAlt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+                        UserAlt = settings.User.UserID.ToString(),
+                        WorkstationID = settings.WorkstationInfo.WorkstationID.ToString(),
+                        SessionID = settings.TillSession.SessionID.ToString()
+                    });
+                }
 
                 return true;
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using Dapper;
 using Newtonsoft.Json;
 using SmartFramework.Sage50c.Interfaces;
 
@@ -36,24 +37,22 @@ namespace BravaVan.Sage50c.Forms.Providers
         }
 
         /// <summary>
-        /// The column names of the query run with @PriceLine, @ItemID and @StoreID filled, or null
-        /// (with the error shown) when it fails.
+        /// The column names of the query run with @PriceLine, @ItemID and @StoreID as parameters,
+        /// or null (with the error shown) when it fails.
         /// </summary>
         private string[] RunQuery()
         {
-            string sql = txtQuery.Text
-                .Replace("@PriceLine", PriceLine)
-                .Replace("@ItemID", "'1'")
-                .Replace("@StoreID", SmartApp.Engine.SystemSettings.WorkstationInfo.StoreId.ToString());
             try
             {
-                int recordsAffected = 0;
-                int options = -1;
-                var recordSet = SmartApp.Engine.DataManager.MainProvider.Execute(sql, ref recordsAffected, ref options);
-                var columns = new string[recordSet.Fields.Count];
-                for (int i = 0; i < columns.Length; i++)
+                string[] columns;
+                using (var connection = SmartApp.DTO.OpenConnection())
+                using (var reader = connection.ExecuteReader(txtQuery.Text, new { PriceLine, ItemID = "1", StoreID = SmartApp.Engine.SystemSettings.WorkstationInfo.StoreId }))
                 {
-                    columns[i] = recordSet.Fields[i].Name;
+                    columns = new string[reader.FieldCount];
+                    for (int i = 0; i < columns.Length; i++)
+                    {
+                        columns[i] = reader.GetName(i);
+                    }
                 }
 
                 // The key stays on the column picked before, or the saved one, when the query
