@@ -114,7 +114,6 @@ namespace ADODB
 
         public Fields Fields { get; }
         public bool EOF => Position >= Rows.Count;
-        public int RecordCount => Rows.Count;
         public int State { get; private set; } = (int)ObjectStateEnum.adStateOpen;
         public void MoveNext() => Position++;
         public void Close() => State = (int)ObjectStateEnum.adStateClosed;

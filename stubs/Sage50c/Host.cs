@@ -35,9 +35,7 @@ namespace S50cBL22
         public ExtenderEventArgs RaiseOnNew(object data) => Raise(OnNew, data, null);
         public ExtenderEventArgs RaiseOnSave(object data) => Raise(OnSave, data, null);
         public ExtenderEventArgs RaiseOnValidating(object data) => Raise(OnValidating, data, null);
-        public ExtenderEventArgs RaiseOnDelete(object data) => Raise(OnDelete, data, null);
         public ExtenderEventArgs RaiseOnMenuItem(string menuId, object extraData = null) => Raise(OnMenuItem, menuId, extraData);
-        public void RaiseOnDispose() => OnDispose?.Invoke();
 
         internal ExtenderEventArgs Raise(ExtenderEventHandler handler, object data, object extraData)
         {
@@ -53,12 +51,10 @@ namespace S50cBL22
         public event ExtenderEventHandler OnInitialize, OnStartup, OnMenuItem;
         public event ExtenderDisposeHandler OnDispose;
 
-        public ExtenderEventArgs RaiseOnInitialize(object data = null) => Raise(OnInitialize, data);
         /// <summary>data: ExtendedPropertyList with ChildWindow, WorkspaceWindow, DialogWindow,
         /// UITransactionManager, UIMasterTableManager, UIMenuManager.</summary>
         public ExtenderEventArgs RaiseOnStartup(object data) => Raise(OnStartup, data);
         public ExtenderEventArgs RaiseOnMenuItem(string menuId) => Raise(OnMenuItem, menuId);
-        public void RaiseOnDispose() => OnDispose?.Invoke();
 
         ExtenderEventArgs Raise(ExtenderEventHandler handler, object data)
         {
@@ -141,9 +137,7 @@ namespace S50cBL22
     /// menu items as a tool strip whose items go to the panel's OnMenuItem.</summary>
     public class ChildWindow : IChildWindow
     {
-        /// <summary>The window GetNewInstance last made (the one the add-in fills).</summary>
-        public ChildWindow NewInstance { get; private set; }
-        public IChildWindow GetNewInstance() => NewInstance = new ChildWindow();
+        public IChildWindow GetNewInstance() => new ChildWindow();
         public string Caption { get; set; }
         public string IDFieldCaption { get; set; }
         public bool SearchButtonVisible { get; set; }
@@ -232,20 +226,6 @@ namespace S50cBL22
         public event TransactionAbortHandler TransactionAbort;
 
         public void AddDetail(S50cBO22.ItemTransactionDetail detail) => Transaction.Details.Add(detail);
-
-        public void RemoveDetail(int lineItemId, int lineItemSubId)
-        {
-            Transaction.Details.RemoveAll(d => d.LineItemID == lineItemId && d.LineItemSubID == lineItemSubId);
-            TransactionDetailRemoved?.Invoke(lineItemId, lineItemSubId);
-        }
-
-        /// <summary>Returns true when no handler cancelled the abort.</summary>
-        public bool Abort()
-        {
-            bool cancel = false;
-            TransactionAbort?.Invoke(ref cancel);
-            return !cancel;
-        }
     }
 
     public class BSOItemTransactionClass : BSOItemTransaction { }

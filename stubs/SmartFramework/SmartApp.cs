@@ -28,7 +28,7 @@ namespace SmartFramework.Sage50c
     public class SmartApp : Interfaces.ISmartApp
     {
         /// <summary>The Sage product that runs the application (the service's config argument names it).</summary>
-        public enum SageProduct { Sage50c, Sage50cPOS }
+        public enum SageProduct { Sage50c }
 
         public SmartApp() { LogController = new LogController(Logger); }
 
