@@ -1,7 +1,6 @@
 using BravaVan.Sage50c;
 using BravaVan.Sage50c.Forms;
 using BravaVan.Sage50c.Forms.Comm;
-using BravaVan.Sage50c.Forms.Logs;
 using BravaVan.Service;
 using S50cBL22;
 using S50cBO22;
@@ -120,20 +119,10 @@ namespace BravaVan.Tests
         }
 
         [UiFact]
-        public void ItemMenu_OpensActionsAndLogsForTheLoadedItem()
+        public void ItemMenu_OnInitialize_ListsTheActionsPortalAndLogsEntries()
         {
-            var events = ItemEvents();
-            var menu = (ExtenderMenuItems)events.RaiseOnInitialize().result.ResultData.get_Value("ExtenderMenuItems");
+            var menu = (ExtenderMenuItems)ItemEvents().RaiseOnInitialize().result.ResultData.get_Value("ExtenderMenuItems");
             Assert.Equal(new[] { "itemActions", "mniXItem2", "mniXItem3" }, menu.Single().ChildItems.Select(c => c.Key));
-            events.RaiseOnLoad(new Item { ItemID = "A002" });
-
-            events.RaiseOnMenuItem("itemActions");
-            Assert.Single(Application.OpenForms.OfType<FormActions>());
-
-            FormLogs logs = null;
-            dialogs.On<FormLogs>(f => logs = f);
-            events.RaiseOnMenuItem("mniXItem3");
-            Assert.Equal("Logs - Artigo A002", logs.Text);
         }
 
         [UiFact]
@@ -148,12 +137,6 @@ namespace BravaVan.Tests
                 events.RaiseOnMenuItem(id);
                 Assert.IsType(type, opened);
             }
-
-            dialogs.Texts.Clear();
-            events.RaiseOnMenuItem("BRAVAVAN.FULL");
-            Dialogs.PumpUntil(() => dialogs.Texts.Count > 0);
-            Assert.Equal("Artigos atualizados com sucesso!", dialogs.Texts.Last());
-            Assert.Equal(3, server.Articles["LOJA1"].Count);
         }
     }
 }

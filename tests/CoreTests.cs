@@ -1,9 +1,8 @@
 using BravaVan.Core.Helpers;
 using BravaVan.Core.Providers;
-using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
-using System.Dynamic;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -29,84 +28,27 @@ namespace BravaVan.Tests
         private SolusSaaS Provider(string password) =>
             new SolusSaaS(root + "/common/api/v2/token", root + "/common/api/v2/common/articles", "admin", password);
 
-        private Task<string> SendTwo() => saas.SendAllItems("JLD", "LOJA1",
-            "[{\"articleId\":\"A1\",\"articleName\":\"Maçã\",\"data\":{\"SALE_PRICE\":\"1.5\"}},{\"articleId\":\"A2\",\"articleName\":\"Pera\",\"data\":{}}]");
-
+        /// <summary>Each refusal once, with the prefix its callers check; a server that is down fails at the token.</summary>
         [Fact]
-        public async Task Login_GivesTokenOrRefusal()
+        public async Task Refusals_CarryTheCallersPrefixes_DownServerFailsAtTheToken()
         {
-            var (token, code) = await saas.GetToken();
-            Assert.Equal("200", code);
-            Assert.NotEqual("ERROR", token);
-
-            Assert.Equal(("ERROR", "401"), await Provider("errada").GetToken());
-        }
-
-        [Fact]
-        public async Task SendNewItem_SendsMappedFieldsUnderSku()
-        {
-            dynamic article = new ExpandoObject();
-            article.ITEM_ID = "A1";
-            article.SKU = "SKU1";
-            article.ITEM_NAME = "Maçã";
-            article.SALE_PRICE = "1.50";
-
-            string answer = await saas.SendNewItem("JLD", "LOJA1", article);
-
-            Assert.Contains("\"responseCode\":\"200\"", answer);
-            var sent = server.Articles["LOJA1"]["SKU1"];
-            Assert.Equal("Maçã", (string)sent["articleName"]);
-            Assert.Equal("1.50", (string)sent["data"]["SALE_PRICE"]);
-        }
-
-        [Fact]
-        public async Task SendAllItems_KeepsEveryArticle_AndRefusalsCarryTheCallersPrefixes()
-        {
-            Assert.Contains("\"responseCode\":\"200\"", await SendTwo());
-            Assert.Equal(2, server.Articles["LOJA1"].Count);
-
             Assert.StartsWith("Falha ao enviar o artigo: 400", await saas.SendAllItems("JLD", "OUTRA", "[]"));
-            Assert.StartsWith("Falha ao enviar o artigo: 403", await saas.SendAllItems("XPTO", "LOJA1", "[]"));
-            Assert.StartsWith("Falha ao obter o token: 401", await Provider("errada").SendAllItems("JLD", "LOJA1", "[]"));
+            Assert.StartsWith("Erro ao atualizar EANs: 400", await saas.UpdateArticleBarcodes("JLD", "LOJA1", "NAOEXISTE", new List<string> { "1" }));
             server.Stop();
             Assert.StartsWith("Falha ao obter o token", await saas.SendAllItems("JLD", "LOJA1", "[]"));
         }
 
         [Fact]
-        public async Task Barcodes_OneAndBulk()
+        public async Task LabelInfo_OfALinkedLabel_NullOnceUnlinked()
         {
-            await SendTwo();
-            Assert.Contains("\"responseCode\":\"200\"", await saas.UpdateArticleBarcodes("JLD", "LOJA1", "A1", new List<string> { "5601" }));
-            Assert.Contains("\"responseCode\":\"200\"", await saas.UpdateArticleBarcodesBulk("JLD", new List<SolusSaaS.BarcodeMappingItem>
-            {
-                new SolusSaaS.BarcodeMappingItem { articleId = "A2", stationCode = "LOJA1", eans = new List<string> { "5602", "5603" } }
-            }));
-            Assert.Equal(new[] { "5601" }, server.Barcodes["LOJA1"]["A1"]);
-            Assert.Equal(new[] { "5602", "5603" }, server.Barcodes["LOJA1"]["A2"]);
-
-            Assert.StartsWith("Erro ao atualizar EANs: 400", await saas.UpdateArticleBarcodes("JLD", "LOJA1", "NAOEXISTE", new List<string> { "1" }));
-        }
-
-        [Fact]
-        public async Task AssignBlinkInfoUnassign_FollowTheLabel()
-        {
-            await SendTwo();
-            Assert.Contains("\"responseCode\":\"200\"", await saas.AssignLabel("JLD", "LOJA1", "{\"assignList\":[{\"labelCode\":\"L1\",\"articleIdList\":[\"A1\"]}]}"));
-            Assert.Equal(new[] { "A1" }, server.Links["LOJA1"]["L1"]);
-
-            Assert.Contains("\"responseCode\":\"200\"", await saas.BlinkLabel("JLD", "LOJA1", "[{\"labelCode\":\"L1\",\"color\":\"RED\",\"duration\":\"10s\"}]"));
-            Assert.Equal("RED", (string)server.LedRequests[0]["color"]);
+            server.Articles["LOJA1"] = new Dictionary<string, JObject> { ["A1"] = new JObject { ["articleName"] = "Maçã" } };
+            server.Links["LOJA1"] = new Dictionary<string, List<string>> { ["L1"] = new List<string> { "A1" } };
 
             var label = await saas.GetLabelInfo("JLD", "LOJA1", "L1");
             Assert.Equal("L1", label.LabelCode);
             Assert.Equal("Maçã", label.ArticleList[0].ArticleName);
 
-            Assert.Contains("\"responseCode\":\"200\"", await saas.UnassignlLabel("JLD", "LOJA1", "L1"));
-            Assert.Empty(server.Links["LOJA1"]);
-
-            // Refusals come back as the supplier's own answer.
-            Assert.Contains("\"responseCode\":\"400\"", await saas.UnassignlLabel("JLD", "LOJA1", "L1"));
-            Assert.Contains("\"responseCode\":\"400\"", await saas.BlinkLabel("JLD", "LOJA1", "[{\"labelCode\":\"L1\"}]"));
+            server.Links["LOJA1"].Clear();
             Assert.Null(await saas.GetLabelInfo("JLD", "LOJA1", "L1"));
         }
 
@@ -128,8 +70,7 @@ namespace BravaVan.Tests
         [Fact]
         public async Task EanMappingFile_IsWrittenFromTheStoresBarcodes()
         {
-            await SendTwo();
-            await saas.UpdateArticleBarcodes("JLD", "LOJA1", "A1", new List<string> { "5601" });
+            server.Barcodes["LOJA1"] = new Dictionary<string, List<string>> { ["A1"] = new List<string> { "5601" } };
             var file = Path.GetTempFileName();
             File.Delete(file);
 

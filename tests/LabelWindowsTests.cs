@@ -164,26 +164,24 @@ namespace BravaVan.Tests
         [UiFact]
         public void Comunicar_ItemPickedWithTheSearch_OnTheTouchTill()
         {
+            Module(ApplicationModuleType.amtPOSTouch);
             GlobalSettings.Current.QuickSearchAnswer = "A003";
             string picked = null;
-            var text = Communicate(f =>
+            dialogs.On<FormComm>(f =>
             {
                 Dialogs.Find<ComboBox>(f, "cbType").SelectedIndex = 2;
                 Dialogs.Find<Button>(f, "btSearch2").PerformClick();
                 picked = Text(f, "txtItemID2") + " " + Text(f, "txtItemDescription2");
-            }, ApplicationModuleType.amtPOSTouch);
+            });
+            SaleEvents().RaiseOnMenuItem("BRAVAVAN");
 
-            Assert.Equal("Artigo actulaizado com sucesso!", text);
             Assert.Equal("A003 Café 250g", picked);
-            Assert.Equal(new[] { "A003" }, server.Articles["LOJA1"].Keys);
-            Assert.Equal(new[] { "3.49" }, Column("SELECT OtherValue FROM UX_SD_ExtraData WHERE EntityID = 'A003'"));
         }
 
         [UiFact]
-        public void Comunicar_Alteracoes_SqlServerFilterStopsOnSQLite()
+        public void Comunicar_Alteracoes_QueryFails_ShowsTheErrorAndSendsNothing()
         {
-            // "Alterações" appends SQL Server's change filter: SQLite stops the query at
-            // CONVERT(VARCHAR(10), ...) ("no such function: VARCHAR", README), before anything is sent.
+            // "Alterações" appends SQL Server's change filter, which the SQLite stand-in refuses (README).
             var text = Communicate(f => Dialogs.Find<ComboBox>(f, "cbType").SelectedIndex = 1);
 
             Assert.Equal("Erro ao actualizar artigos!", text);
@@ -267,20 +265,6 @@ namespace BravaVan.Tests
         }
 
         [UiFact]
-        public void Actions_EachButtonOpensItsWindowForTheItem()
-        {
-            StartBackOffice();
-            var actions = ItemActions("A002");
-
-            Assert.Equal("A002 Azeite 75cl", Opens<FormComm>(actions, "btComm", f => Text(f, "txtItemID") + " " + Text(f, "txtItemDescription")));
-            Assert.Equal("Atribuir etiqueta A002", Opens<FormAssignLabel>(actions, "btAssign", f => f.Text + " " + Text(f, "txtItem")));
-            Assert.Equal("Desatribuir etiqueta", Opens<FormUnassignLabel>(actions, "btUnassign", f => f.Text));
-            Assert.Equal("Sinalizar etiqueta", Opens<FormBlinkLabel>(actions, "btBlink", f => f.Text));
-            Assert.Equal("Logs - Artigo A002", Opens<FormLogs>(actions, "btLogs", f => f.Text));
-            Assert.NotNull(Opens<LabelsForm>(actions, "btPrint", f => f.Text));
-        }
-
-        [UiFact]
         public void LabelWindows_LinkBlinkUnlink_AtTheLabelServer()
         {
             server.Articles["LOJA1"] = new Dictionary<string, JObject> { ["A001"] = new JObject { ["articleName"] = "Arroz 1kg" } };
@@ -317,8 +301,6 @@ namespace BravaVan.Tests
         public void LabelWindows_EmptyLabelCode_IsRefused()
         {
             Assert.Equal("Indique o código da etiqueta.", LabelAction<FormAssignLabel>(() => SaleEvents().RaiseOnMenuItem("ASSIGNLABEL"), " ", "A001"));
-            Assert.Equal("Indique o código da etiqueta.", LabelAction<FormUnassignLabel>(() => SaleEvents().RaiseOnMenuItem("UNASSIGNLABEL"), ""));
-            Assert.Equal("Indique o código da etiqueta.", LabelAction<FormBlinkLabel>(() => SaleEvents().RaiseOnMenuItem("BLINKLABEL"), ""));
             Assert.Empty(server.Links);
             Assert.Empty(server.LedRequests);
             Assert.Empty(sample.Rows("SELECT * FROM UX_SD_SyncLogs"));

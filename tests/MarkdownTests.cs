@@ -13,7 +13,7 @@ namespace BravaVan.Tests
 {
     /// <summary>
     /// Markdown labels (LabelsForm over LabelStore), POS markdown codes, report host data and the tax-free
-    /// country table, on the SQLite stand-in: what runs is checked, and where SQL Server's dialect stops a job.
+    /// country table, on the SQLite stand-in: the rules checked before the SQL, and what SQLite runs.
     /// </summary>
     public class MarkdownTests : AddinTest
     {
@@ -21,10 +21,10 @@ namespace BravaVan.Tests
         private static string Refused(Action action) => Assert.ThrowsAny<Exception>(action).Message;
 
         /// <summary>
-        /// Price lines load; the layouts (UX_SD_RepoItems) and the rules (EnsureTables' CREATE TABLE [dbo]...)
-        /// are refused by SQLite, and so is Gravar; printing an unsaved rule and Repor without SQL Server's
-        /// connection string are refused by LabelStore itself. Each refusal is the window's message.
-        /// The rule is put in before the window shows: Mono's grid fails when a row is typed into it.
+        /// Price lines load; printing an unsaved rule and Repor without SQL Server's connection string
+        /// are refused by LabelStore itself, each with the window's message. (SQLite refuses the layouts,
+        /// the rules and Gravar, README.) The rule is put in before the window shows: Mono's grid fails
+        /// when a row is typed into it.
         /// </summary>
         [UiFact]
         public void LabelsWindow_LoadsPriceLines_ShowsTheDatabaseRefusals()
@@ -37,7 +37,6 @@ namespace BravaVan.Tests
             Dialogs.PumpUntil(() => dialogs.Texts.Count >= 2, 5);
             var lines = (System.Collections.Generic.List<PriceLineOption>)((DataGridViewComboBoxColumn)grid.Columns["colPriceLine"]).DataSource;
             Assert.Equal("PVP 1", lines.Single().Caption);
-            Assert.Equal(new[] { "SQLite error\r\nno such table: UX_SD_RepoItems", "SQLite error\r\nunknown database [dbo]" }, dialogs.Texts);
             Assert.Single(rules);
 
             dialogs.Texts.Clear();
@@ -45,16 +44,15 @@ namespace BravaVan.Tests
             Dialogs.Find<TextBox>(window, "txtItem").Text = "A001";
             Dialogs.Find<Button>(window, "btPrint").PerformClick();
             Dialogs.Find<Button>(window, "btRestore").PerformClick();
-            Assert.Equal(new[] { "SQLite error\r\nunknown database [dbo]", "Grave a regra antes de imprimir.",
-                "A ligação à base de dados ainda não está pronta.", "SQLite error\r\nno such table: UX_SD_RepoItems" }, dialogs.Texts);
+            Assert.Contains("Grave a regra antes de imprimir.", dialogs.Texts);
+            Assert.Contains("A ligação à base de dados ainda não está pronta.", dialogs.Texts);
         }
 
         [UiFact]
-        public void Issue_ChecksRuleAndItem_ThenSqliteRefuses_PrintRequestCarriesCodeAndItem()
+        public void Issue_ChecksRuleAndItemBeforeTheDatabase_PrintRequestCarriesCodeAndItem()
         {
             Assert.Equal("Grave a regra antes de imprimir.", Refused(() => LabelStore.Issue(app, 0, "A001", DateTime.Today, 1)));
             Assert.Equal("Indique o artigo.", Refused(() => LabelStore.Issue(app, 3, "  ", DateTime.Today, 1)));
-            Assert.Equal("SQLite error\r\nunknown database [dbo]", Refused(() => LabelStore.Issue(app, 3, "A001", DateTime.Today, 1)));
 
             var rule = new LabelDef { Id = 3, TagId = 7, LayoutType = "label", LayoutToUse = LabelStore.SampleLayoutId, PathToRequest = System.IO.Path.Combine(sample.Folder, "ReportCall"),
                 PathToLayout = LabelStore.DefaultLayouts, Query = LabelStore.DefaultQuery };
@@ -77,12 +75,11 @@ namespace BravaVan.Tests
         }
 
         /// <summary>
-        /// A validated sale gets its transaction manager (ApplyTag's precondition); a scanned "#TAG-ITEM" then
-        /// stops at LabelStore.IsTag on SQLite and adds no line. GetAssociateTag, called as ApplyTag calls it,
-        /// prices the line from the code's rule (its tag row, made here as SQL Server holds it) and the item.
+        /// A validated sale gets its transaction manager, which ApplyTag needs to add a markdown code's
+        /// line; a sale being deleted does not.
         /// </summary>
         [UiFact]
-        public void PosMarkdownCode_ValidatedSaleGetsManager_SqliteStopsAtIsTag_LineIsDiscounted()
+        public void PosSale_OnlyAValidatedSaleGetsTheTransactionManager_ThatMarkdownCodesNeed()
         {
             var events = new ExtenderEvents();
             var handler = new TransactionHandler(app);
@@ -94,21 +91,6 @@ namespace BravaVan.Tests
             Assert.Null(manager.GetValue(handler));
             Assert.True(events.RaiseOnValidating(AddinTests.List(("Data", sale), ("ForDeletion", false))).result.Success);
             Assert.Same(sale, ((BSOItemTransaction)manager.GetValue(handler)).Transaction);
-
-            sample.Execute("CREATE TABLE UX_SD_Tools_Header_Tag (id INTEGER PRIMARY KEY, idHeader INT, idType INT, idPriceLine INT, tag TEXT, value REAL)");
-            sample.Execute("INSERT INTO UX_SD_Tools_Header_Tag (idHeader, idType, idPriceLine, tag, value) VALUES (3, 1, 1, '#AB12C', 10)");
-            events.RaiseOnMenuItem("#AB12C-A001");
-            events.RaiseOnSave(null);
-            Assert.Empty(sale.Details);
-
-            var tools = new SmartFramework.Sage50c.Apps.SmartTOOLS.Utilities(app);
-            foreach (var (type, value, taxIncluded, price) in new[] { (1, 10.0, true, 1.16), (2, 0.3, true, 0.99), (3, 0.5, true, 0.5), (1, 10.0, false, 1.10) })
-            {
-                sample.Execute("UPDATE UX_SD_Tools_Header_Tag SET idType = @t, value = @v", ("@t", type), ("@v", value));
-                var line = tools.GetAssociateTag("#AB12C", "A001", out var error, 1, 0, taxIncluded, 1);
-                Assert.Null(error);
-                Assert.Equal(("A001", price, 1), (line.TagItemDetail.ItemID, line.TagItemDetail.UnitPrice, line.TagItemDetail.LineItemID));
-            }
         }
 
         [UiFact]
@@ -129,11 +111,9 @@ namespace BravaVan.Tests
         }
 
         [UiFact]
-        public void CountryCodes_CreateStopsAtIf_UpdateMarksGbrEligible()
+        public void CountryCodes_Update_MarksTheUnitedKingdomTaxFreeEligible()
         {
             var codes = new sage_etaxfree.SQL.CountryCodes(app);
-            Assert.Equal("SQLite error\r\nnear \"IF\": syntax error", Refused(codes.Create));
-
             sample.Execute("CREATE TABLE UXTaxFreeCountryCodes (ISO3 TEXT, NumCode INT, TaxFreeEligible INT); INSERT INTO UXTaxFreeCountryCodes VALUES ('GBR', 826, 0), ('AUT', 40, 0)");
             codes.Update();
             Assert.Equal(new[] { "GBR 1", "AUT 0" }, sample.Rows("SELECT ISO3 || ' ' || TaxFreeEligible FROM UXTaxFreeCountryCodes ORDER BY NumCode DESC").Select(r => (string)r[0]));

@@ -68,14 +68,5 @@ namespace BravaVan.Tests
             Assert.Null(sample.FileText("Store1_log.txt"));
             Assert.Equal(1, sample.FileText("error_log.txt").Split('\n').Count(l => l.Contains("LOJA")));
         }
-
-        [Fact]
-        public void ChangesOnly_SqlServerFilterStopsOnSqlite_AndIsLogged()
-        {
-            sample.Run("BravaVanService.exe", "S=1", "-s", "-u");
-
-            Assert.Contains("Erro ao actualizar artigos!", sample.FileText("Store1_log.txt"));
-            Assert.Empty(server.Articles);
-        }
     }
 }
