@@ -144,6 +144,8 @@ namespace BravaVan.Tests
         [UiFact]
         public void Comunicar_OneTypedItem_SendsItWithItsEans()
         {
+            // The item's earlier price record is updated, not doubled.
+            sample.Execute("INSERT INTO UX_SD_ExtraData (Key1, Key2, EntityID, Entity, OtherValue) VALUES ('PRICE', '1', 'A002', 'Item', '6.50')");
             string description = null;
             var text = Communicate(f =>
             {
