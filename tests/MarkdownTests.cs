@@ -49,7 +49,7 @@ namespace BravaVan.Tests
         }
 
         [UiFact]
-        public void Issue_ChecksRuleAndItemBeforeTheDatabase_PrintRequestCarriesCodeAndItem()
+        public void Issue_ChecksRuleAndItemBeforeTheDatabase_ThePrintRequestCarriesCodeAndItem()
         {
             Assert.Equal("Grave a regra antes de imprimir.", Refused(() => LabelStore.Issue(app, 0, "A001", DateTime.Today, 1)));
             Assert.Equal("Indique o artigo.", Refused(() => LabelStore.Issue(app, 3, "  ", DateTime.Today, 1)));
@@ -79,7 +79,7 @@ namespace BravaVan.Tests
         /// line; a sale being deleted does not.
         /// </summary>
         [UiFact]
-        public void PosSale_OnlyAValidatedSaleGetsTheTransactionManager_ThatMarkdownCodesNeed()
+        public void PosMarkdownCode_OnlyAValidatedSaleGetsTheTransactionManager_ThatApplyTagNeeds()
         {
             var events = new ExtenderEvents();
             var handler = new TransactionHandler(app);
