@@ -1,15 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
-using S50cData22;
 using SmartFramework.Core.Utilities;
 using SmartFramework.Sage50c.EF;
 using SmartFramework.Sage50c.Helpers;
 using SmartFramework.Sage50c.Interfaces;
 using BravaVan.Core.Providers;
+using BravaVan.Sage50c.SQL;
 
 namespace BravaVan.Sage50c.Forms.Comm
 {
@@ -53,20 +54,20 @@ namespace BravaVan.Sage50c.Forms.Comm
         /// The workstation's entry of the ConfGeneric BravaVan/Settings JSON, matched on StoreID, or
         /// null when the row or the store is missing.
         /// </summary>
-        internal static JToken FindStore(ISmartApp smartApp)
+        private static JToken FindStore(ISmartApp smartApp)
         {
-            SQLBuilder sqlBuilder = new SQLBuilder();
-            sqlBuilder.TableName = "ConfGeneric";
-            sqlBuilder.AddTextKey("Key1", "BravaVan");
-            sqlBuilder.AddTextKey("Key2", "Settings");
-            var recordSet = smartApp.Engine.DataManager.MainProvider.ExecuteSelect(sqlBuilder);
-            if (recordSet.EOF)
+            string settings = new toSQL(smartApp).SearchDatabase("ConfGeneric", new List<toSQL.SQLBuilderTextKey>
+            {
+                new toSQL.SQLBuilderTextKey { Key = "Key1", Value = "BravaVan" },
+                new toSQL.SQLBuilderTextKey { Key = "Key2", Value = "Settings" }
+            }, "SettingValue");
+            if (settings == "")
             {
                 return null;
             }
 
             string storeID = smartApp.Engine.SystemSettings.WorkstationInfo.StoreId.ToString();
-            var stores = JObject.Parse(recordSet.Fields["SettingValue"].Value.ToString())["Stores"] as JArray;
+            var stores = JObject.Parse(settings)["Stores"] as JArray;
             return stores?.FirstOrDefault(s => s["StoreID"].ToString() == storeID);
         }
 
