@@ -54,7 +54,20 @@ namespace BravaVan.Tests
         }
 
         [Fact]
-        public void Arguments_NoStore_UnknownStore_NoLog()
+        public void PriceRecord_KeyedByItemId_WhenSkuDiffers_AndPriceUnmapped()
+        {
+            sample.Execute("UPDATE ConfGeneric SET SettingValue = replace(replace(SettingValue, '\"SKU\",\"Value\":\"ItemID\"', '\"SKU\",\"Value\":\"CodigoBarras\"'), '\"SALE_PRICE\",\"Value\":\"PrecoVendaCIVA\"', '\"SALE_PRICE\",\"Value\":\"\"')");
+
+            sample.Run("BravaVanService.exe", "S=1", "-s");
+
+            Assert.Contains("5601234000028", server.Articles["LOJA1"].Keys);
+            // The -u change filter joins the price record on the item id.
+            Assert.Equal(new object[] { "A001", "" }, sample.Rows("SELECT EntityID, OtherValue FROM UX_SD_ExtraData ORDER BY EntityID")[0]);
+            Assert.Equal(3, Count("UX_SD_ExtraData"));
+        }
+
+        [Fact]
+        public void Arguments_NoStore_UnknownStore_NoLog_NoSettings()
         {
             sample.Run("BravaVanService.exe", "-s");
             Assert.Contains("Não foi definido o parametro LOJA ! (Ex: S=1)", sample.FileText("error_log.txt"));
@@ -67,6 +80,10 @@ namespace BravaVan.Tests
             Assert.Equal(3, server.Articles["LOJA1"].Count);
             Assert.Null(sample.FileText("Store1_log.txt"));
             Assert.Equal(1, sample.FileText("error_log.txt").Split('\n').Count(l => l.Contains("LOJA")));
+
+            sample.Execute("DELETE FROM ConfGeneric");
+            sample.Run("BravaVanService.exe", "S=1", "-s");
+            Assert.Contains("Erro ao actualizar artigos!", sample.FileText("Store1_log.txt"));
         }
     }
 }

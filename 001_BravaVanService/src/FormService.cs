@@ -253,6 +253,7 @@ namespace BravaVan.Service
                 {
                     strsql = "UPDATE UX_SD_ExtraData SET Value = '" + EscapeSql(Value) + "', OtherValue = '" + EscapeSql(OtherValue) + "', DtAlt = '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', UserAlt = '" + SmartApp.Engine.SystemSettings.User.UserID.ToString() + "', WorkstationID = '" + SmartApp.Engine.SystemSettings.WorkstationInfo.WorkstationID.ToString() + "', SessionID = '" + SmartApp.Engine.SystemSettings.TillSession.SessionID.ToString() + "' WHERE key1 = '" + EscapeSql(Key1) + "' AND key2 = '" + EscapeSql(Key2) + "' AND EntityID = '" + EscapeSql(EntityID) + "' AND Entity = '" + EscapeSql(Entity) + "'";
                 }
+                rs.Close();
 
                 SmartApp.Engine.DataManager.MainProvider.Execute(strsql);
 
@@ -409,386 +410,405 @@ namespace BravaVan.Service
 
         /// <summary>
         /// This is async void, so FormService_Load does not wait for it. The hidden form keeps the
-        /// process alive until one of the Application.Exit calls. Exceptions thrown before the try
-        /// below, such as invalid settings JSON or missing keys, are not caught here.
+        /// process alive until one of the Application.Exit calls. Exceptions thrown while reading
+        /// the settings, such as invalid settings JSON or missing keys, are logged and end the run.
         /// </summary>
         public async void UpdateStore(string storeID)
         {
             SmartApp.Logger.Info("UpdateStore started for StoreID=" + storeID);
 
-            var values = new List<SQLBuilderTextKey>{
-                new SQLBuilderTextKey{
-                    Key = "Key1",
-                    Value = "BravaVan"
-                },
-                new SQLBuilderTextKey{
-                    Key = "Key2",
-                    Value = "Settings"
-                }
-            };
-
-            // This returns "" when no ConfGeneric row exists, and JObject.Parse then throws.
-            var strsettings = SearchDatabase("ConfGeneric", values, "SettingValue");
-            SmartApp.Logger.Info("Loaded store settings from database");
-
-
-            // Deserialização
-            var settings = JObject.Parse(strsettings);
-            SmartApp.Logger.Info("Parsed store settings JSON");
-
-            // storeID comes from a lowercased argument and == is ordinal, so only settings
-            // StoreIDs written in lower case or digits can match. The first match wins.
-            var store = settings["Stores"].FirstOrDefault(s => s["StoreID"].ToString() == storeID);
-            if (store != null)
+            try
             {
-                // This local shadows the StoreID field. From here on StoreID is the settings
-                // value, which drives the sync log, ExtraData Key2 and log file names.
-                string StoreID = store["StoreID"].ToString();
-                // Every key read with ToString() here must exist in the store JSON. A missing key
-                // throws NullReferenceException outside the try below. Only NumberItemsBatch is
-                // optional.
-                string providerName = store["Provider"].ToString();
-                string url = store["URL"].ToString();
-                string url2 = store["URL2"].ToString();
-                string user = store["User"].ToString();
-                string psw = CryptoUtility.Decrypt(store["Password"].ToString(), CryptoUtility.GenericKey);
-                string company = store["Company"].ToString();
-                string store_ = store["StoreCode"].ToString();
-                string active = store["Active"].ToString();
-                string priceLine = store["PriceLine"].ToString();
-                int numberItemsBatch = 0;
-                var strQuerySQL = store["QuerySQL"].ToString();
+                var values = new List<SQLBuilderTextKey>{
+                    new SQLBuilderTextKey{
+                        Key = "Key1",
+                        Value = "BravaVan"
+                    },
+                    new SQLBuilderTextKey{
+                        Key = "Key2",
+                        Value = "Settings"
+                    }
+                };
+
+                // This returns "" when no ConfGeneric row exists, and JObject.Parse then throws.
+                var strsettings = SearchDatabase("ConfGeneric", values, "SettingValue");
+                SmartApp.Logger.Info("Loaded store settings from database");
 
 
-                // This is plain text substitution, not SQL parameters. The values land in the
-                // query as written, so QuerySQL must supply any quotes around them.
-                strQuerySQL = strQuerySQL.Replace("@PriceLine", priceLine);
-                strQuerySQL = strQuerySQL.Replace("@StoreID", StoreID);
-                SmartApp.Logger.Info("Prepared QuerySQL: " + strQuerySQL);
+                // Deserialização
+                var settings = JObject.Parse(strsettings);
+                SmartApp.Logger.Info("Parsed store settings JSON");
 
-
-                string descriptionValue = "Comunicação de todos os items";
-                if (store["NumberItemsBatch"] != null && int.TryParse(store["NumberItemsBatch"].ToString(), out var parsedBatchSize))
+                // storeID comes from a lowercased argument and == is ordinal, so only settings
+                // StoreIDs written in lower case or digits can match. The first match wins.
+                var store = settings["Stores"].FirstOrDefault(s => s["StoreID"].ToString() == storeID);
+                if (store != null)
                 {
-                    numberItemsBatch = parsedBatchSize;
-                }
-
-                // The appended clause starts with AND and refers to alias i, so QuerySQL must
-                // select from item aliased i and end where an AND can continue it. EXISTS leaves
-                // out items that have no UX_SD_ExtraData row. HrAlt is read as a fraction of a
-                // day: 0.5 * 86400 = 43200 seconds, formatted as 12:00:00. Both sides are compared
-                // as yyyy-mm-dd hh:mm:ss text.
-                if (onyUpdate)
-                {
-                    strQuerySQL += @"	    AND EXISTS (
-        SELECT 1 
-        FROM item i2
-        INNER JOIN ux_sd_extradata ux ON i2.itemid=ux.EntityID 
-        WHERE CONCAT(CONVERT(VARCHAR(10), i.DtAlt, 120),' ', CAST(CONVERT(VARCHAR,DATEADD(SECOND, i.HrAlt*86400, 0),108) AS TIME)) > CONCAT(CONVERT(VARCHAR(10), ux.DtAlt, 120),' ', cast(ux.DtAlt as time))
-        AND i.ItemID = i2.ItemID
-    )";
-                    descriptionValue = "Comunicação de alterações";
-                    SmartApp.Logger.Info("onyUpdate enabled, updated QuerySQL for changes only");
-                }
+                    // This local shadows the StoreID field. From here on StoreID is the settings
+                    // value, which drives the sync log, ExtraData Key2 and log file names.
+                    string StoreID = store["StoreID"].ToString();
+                    // Every key read with ToString() here must exist in the store JSON. A missing key
+                    // throws NullReferenceException, which the outer catch logs. Only NumberItemsBatch
+                    // is optional.
+                    string providerName = store["Provider"].ToString();
+                    string url = store["URL"].ToString();
+                    string url2 = store["URL2"].ToString();
+                    string user = store["User"].ToString();
+                    string psw = CryptoUtility.Decrypt(store["Password"].ToString(), CryptoUtility.GenericKey);
+                    string company = store["Company"].ToString();
+                    string store_ = store["StoreCode"].ToString();
+                    string active = store["Active"].ToString();
+                    string priceLine = store["PriceLine"].ToString();
+                    int numberItemsBatch = 0;
+                    var strQuerySQL = store["QuerySQL"].ToString();
 
 
-                // Extrair campos
-                var fields = store["Fields"].ToObject<List<Field>>();
-                SmartApp.Logger.Info($"Loaded {fields.Count} fields for mapping");
+                    // This is plain text substitution, not SQL parameters. The values land in the
+                    // query as written, so QuerySQL must supply any quotes around them.
+                    strQuerySQL = strQuerySQL.Replace("@PriceLine", priceLine);
+                    strQuerySQL = strQuerySQL.Replace("@StoreID", StoreID);
+                    SmartApp.Logger.Info("Prepared QuerySQL: " + strQuerySQL);
 
-                switch (providerName)
-                {
 
-                    // Both names take this branch. Any other provider name matches no case, and
-                    // the run ends without sending.
-                    case "Solum SaaS":
-                    case "Solum ESL":
-                        new SolusSaaS(url, url2, user, psw);
+                    string descriptionValue = "Comunicação de todos os items";
+                    if (store["NumberItemsBatch"] != null && int.TryParse(store["NumberItemsBatch"].ToString(), out var parsedBatchSize))
+                    {
+                        numberItemsBatch = parsedBatchSize;
+                    }
 
-                        try
-                        {
+                    // The appended clause starts with AND and refers to alias i, so QuerySQL must
+                    // select from item aliased i and end where an AND can continue it. EXISTS leaves
+                    // out items that have no UX_SD_ExtraData row. HrAlt is read as a fraction of a
+                    // day: 0.5 * 86400 = 43200 seconds, formatted as 12:00:00. Both sides are compared
+                    // as yyyy-mm-dd hh:mm:ss text.
+                    if (onyUpdate)
+                    {
+                        strQuerySQL += @"	    AND EXISTS (
+            SELECT 1 
+            FROM item i2
+            INNER JOIN ux_sd_extradata ux ON i2.itemid=ux.EntityID 
+            WHERE CONCAT(CONVERT(VARCHAR(10), i.DtAlt, 120),' ', CAST(CONVERT(VARCHAR,DATEADD(SECOND, i.HrAlt*86400, 0),108) AS TIME)) > CONCAT(CONVERT(VARCHAR(10), ux.DtAlt, 120),' ', cast(ux.DtAlt as time))
+            AND i.ItemID = i2.ItemID
+        )";
+                        descriptionValue = "Comunicação de alterações";
+                        SmartApp.Logger.Info("onyUpdate enabled, updated QuerySQL for changes only");
+                    }
 
-                            SmartApp.Logger.Info("Executing mainProvider.Execute(QuerySQL)");
-                            Recordset rs = SmartApp.Engine.DataManager.MainProvider.Execute(strQuerySQL);
 
-                            // Pre-resolve mapped fields once to avoid indexer lookup exceptions during row conversion.
-                            var mappedFields = new List<Tuple<string, string>>();
-                            foreach (var item in fields)
+                    // Extrair campos
+                    var fields = store["Fields"].ToObject<List<Field>>();
+                    SmartApp.Logger.Info($"Loaded {fields.Count} fields for mapping");
+
+                    switch (providerName)
+                    {
+
+                        // Both names take this branch. Any other provider name matches no case, and
+                        // the run ends without sending.
+                        case "Solum SaaS":
+                        case "Solum ESL":
+                            new SolusSaaS(url, url2, user, psw);
+
+                            try
                             {
-                                if (item == null || string.IsNullOrWhiteSpace(item.Name) || string.IsNullOrWhiteSpace(item.Value))
+
+                                SmartApp.Logger.Info("Executing mainProvider.Execute(QuerySQL)");
+                                Recordset rs = SmartApp.Engine.DataManager.MainProvider.Execute(strQuerySQL);
+
+                                // Pre-resolve mapped fields once to avoid indexer lookup exceptions during row conversion.
+                                var mappedFields = new List<Tuple<string, string>>();
+                                foreach (var item in fields)
                                 {
-                                    continue;
+                                    if (item == null || string.IsNullOrWhiteSpace(item.Name) || string.IsNullOrWhiteSpace(item.Value))
+                                    {
+                                        continue;
+                                    }
+
+                                    try
+                                    {
+                                        // Indexing Fields with a missing column throws. Each mapping
+                                        // is therefore probed once here, so the row loop can index
+                                        // without a try. Mappings with a blank Name or Value are
+                                        // dropped as well.
+                                        var _ = rs.Fields[item.Value];
+                                        mappedFields.Add(Tuple.Create(item.Name, item.Value));
+                                    }
+                                    catch
+                                    {
+                                        SmartApp.Logger.Warn($"Field '{item.Value}' not found in result set, skipping mapping.");
+                                    }
                                 }
 
-                                try
-                                {
-                                    // Indexing Fields with a missing column throws. Each mapping
-                                    // is therefore probed once here, so the row loop can index
-                                    // without a try. Mappings with a blank Name or Value are
-                                    // dropped as well.
-                                    var _ = rs.Fields[item.Value];
-                                    mappedFields.Add(Tuple.Create(item.Name, item.Value));
-                                }
-                                catch
-                                {
-                                    SmartApp.Logger.Warn($"Field '{item.Value}' not found in result set, skipping mapping.");
-                                }
-                            }
-
-                            SmartApp.Logger.Info($"Valid field mappings: {mappedFields.Count}");
+                                SmartApp.Logger.Info($"Valid field mappings: {mappedFields.Count}");
 
                             
-                            List<Dictionary<string, object>> articles = new List<Dictionary<string, object>>();
-                            while (rs.EOF == false)
-                            {
-                                var article = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-
-                                foreach (var item in mappedFields)
+                                List<Dictionary<string, object>> articles = new List<Dictionary<string, object>>();
+                                while (rs.EOF == false)
                                 {
-                                    // NULL columns are left out of the article rather than stored,
-                                    // so GetStringIgnoreCase falls through to its next key.
-                                    var rawValue = rs.Fields[item.Item2].Value;
-                                    if (rawValue != null && rawValue != DBNull.Value)
+                                    var article = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+                                    foreach (var item in mappedFields)
                                     {
-                                        article[item.Item1] = rawValue.ToString();
+                                        // NULL columns are left out of the article rather than stored,
+                                        // so GetStringIgnoreCase falls through to its next key.
+                                        var rawValue = rs.Fields[item.Item2].Value;
+                                        if (rawValue != null && rawValue != DBNull.Value)
+                                        {
+                                            article[item.Item1] = rawValue.ToString();
+                                        }
                                     }
-                                }
-                                var articleData = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+                                    var articleData = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
-                                foreach (var kv in article)
-                                {
-                                    articleData[kv.Key] = kv.Value;
-                                }
-
-                                // The comparer ignores case, so articleId is removed in any
-                                // casing. The top-level articleId replaces it.
-                                articleData.Remove("articleId");
-
-                                // Build canonical payload for Solus:
-                                // - articleId: SKU (manual ref, base point)
-                                // - SKU: same normalized SKU value
-                                // - ITEM_ID: internal SAGE id (used by Sage to drive EAN updates)
-                                var articleSku = GetStringIgnoreCase(article, "SKU", "articleId", "ITEM_ID");
-                                var articleItemId = GetStringIgnoreCase(article, "ITEM_ID") ?? articleSku;
-                                var articleName = GetStringIgnoreCase(article, "ITEM_NAME", "articleName");
-                                var articlePrice = GetStringIgnoreCase(article, "SALE_PRICE");
-                                articles.Add(new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
-                                {
-                                    ["articleId"] = articleSku,
-                                    ["SKU"] = articleSku,
-                                    ["ITEM_ID"] = articleItemId,
-                                    ["articleName"] = articleName,
-                                    ["nfcUrl"] = "http://www.solum.com/p/B100001",
-                                    ["articlePrice"] = articlePrice,
-                                    ["data"] = articleData
-                                });
-
-
-                                rs.MoveNext();
-                            }
-
-
-                            SmartApp.Logger.Info($"Loaded {articles.Count} articles from database");
-                            // A missing, non-numeric or 0 NumberItemsBatch sends everything in one
-                            // batch. Example: 1050 articles with a batch size of 500 go out as
-                            // 500, 500 and 50. With no articles batchSize is 0, but the loop does
-                            // not run because 0 < 0 is false.
-                            var batchSize = numberItemsBatch == 0 ? articles.Count : numberItemsBatch;
-                            var hasSendErrors = false;
-
-                            var eansByItemId = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
-                            // EANs are fetched once for all articles before batching, and only for
-                            // "Solum SaaS". "Solum ESL" sends articles without the barcode step.
-                            if (providerName == "Solum SaaS")
-                            {
-                                var itemIds = articles
-                                    .Select(a => a.ContainsKey("ITEM_ID") ? a["ITEM_ID"]?.ToString() : null)
-                                    .ToList();
-
-                                SmartApp.Logger.Info($"Fetching EANs for {itemIds.Count} item IDs");
-                                eansByItemId = await GetAdditionalEansByItemId(itemIds);
-                                SmartApp.Logger.Info($"Fetched EANs for {eansByItemId.Count} items");
-                            }
-
-                            for (int i = 0; i < articles.Count; i += batchSize)
-                            {
-                                var batch = articles.Skip(i).Take(batchSize).ToList();
-                                // Articles without a usable articleId are not sent.
-                                var articlesToUpdate = batch.Where(a => a.TryGetValue("articleId", out var id) && id != null && !string.IsNullOrWhiteSpace(id.ToString())).ToList();
-                                SmartApp.Logger.Info($"Batch {i / batchSize + 1}: {articlesToUpdate.Count} articles to send");
-
-                                if (articlesToUpdate.Count == 0)
-                                {
-                                    SmartApp.Logger.Warn("Batch has no valid articles to send.");
-                                    continue;
-                                }
-
-                                // articlePrice is removed from the serialized copy only. The
-                                // original keeps it for the price record written after a
-                                // successful send. The copy is shallow, so "data" is shared.
-                                var strdata = JsonConvert.SerializeObject(articlesToUpdate.Select(article =>
-                                {
-                                    var copy = new Dictionary<string, object>(article, StringComparer.OrdinalIgnoreCase);
-                                    copy.Remove("articlePrice");
-                                    return copy;
-                                }).ToList(), Newtonsoft.Json.Formatting.None);
-                                SmartApp.Logger.Info($"Serialized batch to JSON, length={strdata.Length}");
-
-                                // A new provider is created for each batch.
-                                var solusProvider = new SolusSaaS(url, url2, user, psw);
-                                SmartApp.Logger.Info("Sending articles to SolusSaaS API");
-                                var response = await solusProvider.SendAllItems(company, store_, strdata);
-                                SmartApp.Logger.Info("API response: " + response);
-
-                                // Success is judged from the response text only. Any non-blank
-                                // response that does not start with one of these three prefixes
-                                // counts as sent.
-                                if (!string.IsNullOrWhiteSpace(response) &&
-                                    !response.StartsWith("Falha ao enviar o artigo", StringComparison.OrdinalIgnoreCase) &&
-                                    !response.StartsWith("Erro na solicitação HTTP", StringComparison.OrdinalIgnoreCase) &&
-                                    !response.StartsWith("Falha ao obter o token", StringComparison.OrdinalIgnoreCase))
-                                {
-                                    SmartApp.Logger.Info("Articles sent successfully, logging sync");
-                                    // One sync log is written per successfully sent batch, with
-                                    // EntityID "ALL" rather than one per article.
-                                    UX_SD_SyncLogs reg = new UX_SD_SyncLogs();
-                                    reg.Entity = "Item";
-                                    reg.EntityID = "ALL";
-                                    reg.Key1 = "PRICE";
-                                    reg.Key2 = StoreID;
-                                    reg.Value = descriptionValue;
-                                    reg.WorkstationID = (int)SmartApp.Engine.SystemSettings.WorkstationInfo.WorkstationID;
-                                    reg.SessionID = (int)SmartApp.Engine.SystemSettings.TillSession.SessionID;
-                                    reg.UserAlt = (int)SmartApp.Engine.SystemSettings.User.UserID;
-
-                                    new FrameworkHelper(SmartApp).AddSyncLogV2(reg);
-
-                                    // Some Solus environments keep EANs out of the base article update.
-                                    // Update the dedicated barcodes endpoint in the same flow.
-                                    if (providerName == "Solum SaaS" && solusProvider != null)
+                                    foreach (var kv in article)
                                     {
-                                        var mappingItems = new List<SolusSaaS.BarcodeMappingItem>();
+                                        articleData[kv.Key] = kv.Value;
+                                    }
 
+                                    // The comparer ignores case, so articleId is removed in any
+                                    // casing. The top-level articleId replaces it.
+                                    articleData.Remove("articleId");
+
+                                    // Build canonical payload for Solus:
+                                    // - articleId: SKU (manual ref, base point)
+                                    // - SKU: same normalized SKU value
+                                    // - ITEM_ID: internal SAGE id (used by Sage to drive EAN updates)
+                                    var articleSku = GetStringIgnoreCase(article, "SKU", "articleId", "ITEM_ID");
+                                    var articleItemId = GetStringIgnoreCase(article, "ITEM_ID") ?? articleSku;
+                                    var articleName = GetStringIgnoreCase(article, "ITEM_NAME", "articleName");
+                                    var articlePrice = GetStringIgnoreCase(article, "SALE_PRICE");
+                                    articles.Add(new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
+                                    {
+                                        ["articleId"] = articleSku,
+                                        ["SKU"] = articleSku,
+                                        ["ITEM_ID"] = articleItemId,
+                                        ["articleName"] = articleName,
+                                        ["nfcUrl"] = "http://www.solum.com/p/B100001",
+                                        ["articlePrice"] = articlePrice,
+                                        ["data"] = articleData
+                                    });
+
+
+                                    rs.MoveNext();
+                                }
+                                rs.Close();
+
+
+                                SmartApp.Logger.Info($"Loaded {articles.Count} articles from database");
+                                // A missing, non-numeric or 0 NumberItemsBatch sends everything in one
+                                // batch. Example: 1050 articles with a batch size of 500 go out as
+                                // 500, 500 and 50. With no articles batchSize is 0, but the loop does
+                                // not run because 0 < 0 is false.
+                                var batchSize = numberItemsBatch == 0 ? articles.Count : numberItemsBatch;
+                                var hasSendErrors = false;
+
+                                var eansByItemId = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+                                // EANs are fetched once for all articles before batching, and only for
+                                // "Solum SaaS". "Solum ESL" sends articles without the barcode step.
+                                if (providerName == "Solum SaaS")
+                                {
+                                    var itemIds = articles
+                                        .Select(a => a.ContainsKey("ITEM_ID") ? a["ITEM_ID"]?.ToString() : null)
+                                        .ToList();
+
+                                    SmartApp.Logger.Info($"Fetching EANs for {itemIds.Count} item IDs");
+                                    eansByItemId = await GetAdditionalEansByItemId(itemIds);
+                                    SmartApp.Logger.Info($"Fetched EANs for {eansByItemId.Count} items");
+                                }
+
+                                for (int i = 0; i < articles.Count; i += batchSize)
+                                {
+                                    var batch = articles.Skip(i).Take(batchSize).ToList();
+                                    // Articles without a usable articleId are not sent.
+                                    var articlesToUpdate = batch.Where(a => a.TryGetValue("articleId", out var id) && id != null && !string.IsNullOrWhiteSpace(id.ToString())).ToList();
+                                    SmartApp.Logger.Info($"Batch {i / batchSize + 1}: {articlesToUpdate.Count} articles to send");
+
+                                    if (articlesToUpdate.Count == 0)
+                                    {
+                                        SmartApp.Logger.Warn("Batch has no valid articles to send.");
+                                        continue;
+                                    }
+
+                                    // articlePrice is removed from the serialized copy only. The
+                                    // original keeps it for the price record written after a
+                                    // successful send. The copy is shallow, so "data" is shared.
+                                    var strdata = JsonConvert.SerializeObject(articlesToUpdate.Select(article =>
+                                    {
+                                        var copy = new Dictionary<string, object>(article, StringComparer.OrdinalIgnoreCase);
+                                        copy.Remove("articlePrice");
+                                        return copy;
+                                    }).ToList(), Newtonsoft.Json.Formatting.None);
+                                    SmartApp.Logger.Info($"Serialized batch to JSON, length={strdata.Length}");
+
+                                    // A new provider is created for each batch.
+                                    var solusProvider = new SolusSaaS(url, url2, user, psw);
+                                    SmartApp.Logger.Info("Sending articles to SolusSaaS API");
+                                    var response = await solusProvider.SendAllItems(company, store_, strdata);
+                                    SmartApp.Logger.Info("API response: " + response);
+
+                                    // Success is judged from the response text only. Any non-blank
+                                    // response that does not start with one of these three prefixes
+                                    // counts as sent.
+                                    if (!string.IsNullOrWhiteSpace(response) &&
+                                        !response.StartsWith("Falha ao enviar o artigo", StringComparison.OrdinalIgnoreCase) &&
+                                        !response.StartsWith("Erro na solicitação HTTP", StringComparison.OrdinalIgnoreCase) &&
+                                        !response.StartsWith("Falha ao obter o token", StringComparison.OrdinalIgnoreCase))
+                                    {
+                                        SmartApp.Logger.Info("Articles sent successfully, logging sync");
+                                        // One sync log is written per successfully sent batch, with
+                                        // EntityID "ALL" rather than one per article.
+                                        UX_SD_SyncLogs reg = new UX_SD_SyncLogs();
+                                        reg.Entity = "Item";
+                                        reg.EntityID = "ALL";
+                                        reg.Key1 = "PRICE";
+                                        reg.Key2 = StoreID;
+                                        reg.Value = descriptionValue;
+                                        reg.WorkstationID = (int)SmartApp.Engine.SystemSettings.WorkstationInfo.WorkstationID;
+                                        reg.SessionID = (int)SmartApp.Engine.SystemSettings.TillSession.SessionID;
+                                        reg.UserAlt = (int)SmartApp.Engine.SystemSettings.User.UserID;
+
+                                        new FrameworkHelper(SmartApp).AddSyncLogV2(reg);
+
+                                        // Some Solus environments keep EANs out of the base article update.
+                                        // Update the dedicated barcodes endpoint in the same flow.
+                                        if (providerName == "Solum SaaS" && solusProvider != null)
+                                        {
+                                            var mappingItems = new List<SolusSaaS.BarcodeMappingItem>();
+
+                                            foreach (var article in articlesToUpdate)
+                                            {
+                                                var articleId = article.ContainsKey("articleId") ? article["articleId"]?.ToString() : null;
+                                                var itemId = article.ContainsKey("ITEM_ID") ? article["ITEM_ID"]?.ToString() : null;
+
+                                                if (string.IsNullOrWhiteSpace(articleId) || string.IsNullOrWhiteSpace(itemId))
+                                                {
+                                                    continue;
+                                                }
+
+                                                if (!eansByItemId.TryGetValue(itemId, out var eans))
+                                                {
+                                                    eans = null;
+                                                }
+
+                                                // Articles without EANs in POSIdentity are left out of
+                                                // the barcode update.
+                                                if (eans == null || eans.Count == 0)
+                                                {
+                                                    continue;
+                                                }
+
+                                                mappingItems.Add(new SolusSaaS.BarcodeMappingItem
+                                                {
+                                                    articleId = articleId,
+                                                    stationCode = store_,
+                                                    eans = eans
+                                                });
+                                            }
+
+                                            if (mappingItems.Count > 0)
+                                            {
+                                                SmartApp.Logger.Info($"Updating EANs for {mappingItems.Count} articles");
+                                                var eansResponse = await solusProvider.UpdateArticleBarcodesBulk(company, mappingItems);
+                                                SmartApp.Logger.Info("EANs API response: " + eansResponse);
+                                                // continue here skips the price records below for this
+                                                // batch, even though its articles were already sent
+                                                // and its sync log already written. hasSendErrors also
+                                                // suppresses the final success message.
+                                                if (string.IsNullOrWhiteSpace(eansResponse) ||
+                                                    eansResponse.StartsWith("Erro ao atualizar EANs", StringComparison.OrdinalIgnoreCase) ||
+                                                    eansResponse.StartsWith("Falha ao obter o token", StringComparison.OrdinalIgnoreCase) ||
+                                                    eansResponse.StartsWith("Erro na solicitação HTTP", StringComparison.OrdinalIgnoreCase))
+                                                {
+                                                    hasSendErrors = true;
+                                                    SmartApp.Logger.Error("Error updating EANs: " + eansResponse);
+                                                    if (!silence)
+                                                    {
+                                                        MessageBox.Show("Erro ao actualizar EANs dos artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                                    }
+                                                    addLogFile("Store" + StoreID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Erro ao actualizar EANs em lote! " + eansResponse);
+                                                    continue;
+                                                }
+                                            }
+                                        }
+
+                                        var anyNewChanges = false;
                                         foreach (var article in articlesToUpdate)
                                         {
-                                            var articleId = article.ContainsKey("articleId") ? article["articleId"]?.ToString() : null;
-                                            var itemId = article.ContainsKey("ITEM_ID") ? article["ITEM_ID"]?.ToString() : null;
+                                            // articlePrice comes from SALE_PRICE; an unmapped or NULL
+                                            // price is recorded empty.
+                                            var articleCode = article["articleId"].ToString();
+                                            var articlePrice = article["articlePrice"]?.ToString();
 
-                                            if (string.IsNullOrWhiteSpace(articleId) || string.IsNullOrWhiteSpace(itemId))
+                                            // EntityID is ITEM_ID, the key the -u change filter joins
+                                            // on (ux.EntityID = itemid), not the SKU-based articleId.
+                                            if (WriteExtraData("Item", article["ITEM_ID"].ToString(), "PRICE", StoreID, "Change Price", articlePrice))
                                             {
-                                                continue;
+                                                addLogFile("Store" + StoreID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Artigo actualizados com sucesso [" + articleCode + "]");
                                             }
-
-                                            if (!eansByItemId.TryGetValue(itemId, out var eans))
+                                            else
                                             {
-                                                eans = null;
+                                                addLogFile("Store" + StoreID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Erro ao gravar o preço do artigo [" + articleCode + "]");
                                             }
-
-                                            // Articles without EANs in POSIdentity are left out of
-                                            // the barcode update.
-                                            if (eans == null || eans.Count == 0)
-                                            {
-                                                continue;
-                                            }
-
-                                            mappingItems.Add(new SolusSaaS.BarcodeMappingItem
-                                            {
-                                                articleId = articleId,
-                                                stationCode = store_,
-                                                eans = eans
-                                            });
+                                            anyNewChanges = true;
                                         }
 
-                                        if (mappingItems.Count > 0)
+                                        if (!anyNewChanges)
                                         {
-                                            SmartApp.Logger.Info($"Updating EANs for {mappingItems.Count} articles");
-                                            var eansResponse = await solusProvider.UpdateArticleBarcodesBulk(company, mappingItems);
-                                            SmartApp.Logger.Info("EANs API response: " + eansResponse);
-                                            // continue here skips the price records below for this
-                                            // batch, even though its articles were already sent
-                                            // and its sync log already written. hasSendErrors also
-                                            // suppresses the final success message.
-                                            if (string.IsNullOrWhiteSpace(eansResponse) ||
-                                                eansResponse.StartsWith("Erro ao atualizar EANs", StringComparison.OrdinalIgnoreCase) ||
-                                                eansResponse.StartsWith("Falha ao obter o token", StringComparison.OrdinalIgnoreCase) ||
-                                                eansResponse.StartsWith("Erro na solicitação HTTP", StringComparison.OrdinalIgnoreCase))
-                                            {
-                                                hasSendErrors = true;
-                                                SmartApp.Logger.Error("Error updating EANs: " + eansResponse);
-                                                if (!silence)
-                                                {
-                                                    MessageBox.Show("Erro ao actualizar EANs dos artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                                                }
-                                                addLogFile("Store" + StoreID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Erro ao actualizar EANs em lote! " + eansResponse);
-                                                continue;
-                                            }
+                                            SmartApp.Logger.Info("No new changes to communicate in this batch");
+                                            addLogFile("Store" + StoreID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Sem novas alterações para comunicar!");
                                         }
                                     }
-
-                                    var anyNewChanges = false;
-                                    foreach (var article in articlesToUpdate)
+                                    else
                                     {
-                                        // articlePrice comes from SALE_PRICE and must be non-null
-                                        // for every sent article. A null value throws here, and
-                                        // the outer catch ends the run.
-                                        var articleCode = article["articleId"].ToString();
-                                        var articlePrice = article["articlePrice"].ToString();
-
-                                        // EntityID here is the SKU-based articleId, not ITEM_ID.
-                                        // The return value is not checked.
-                                        WriteExtraData("Item", articleCode, "PRICE", StoreID, "Change Price", articlePrice);
-                                        addLogFile("Store" + StoreID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Artigo actualizados com sucesso [" + articleCode + "]");
-                                        anyNewChanges = true;
-                                    }
-
-                                    if (!anyNewChanges)
-                                    {
-                                        SmartApp.Logger.Info("No new changes to communicate in this batch");
-                                        addLogFile("Store" + StoreID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Sem novas alterações para comunicar!");
+                                        hasSendErrors = true;
+                                        SmartApp.Logger.Error("Error updating articles: " + response);
+                                        if (!silence)
+                                        {
+                                            MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                        }
+                                        addLogFile("Store" + StoreID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Erro ao actualizar artigos! " + response);
                                     }
                                 }
-                                else
+
+                                // This message appears only when no batch send or EAN update failed.
+                                if (!hasSendErrors && !silence)
                                 {
-                                    hasSendErrors = true;
-                                    SmartApp.Logger.Error("Error updating articles: " + response);
-                                    if (!silence)
-                                    {
-                                        MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                                    }
-                                    addLogFile("Store" + StoreID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Erro ao actualizar artigos! " + response);
+                                    MessageBox.Show("Artigos actualizados com sucesso!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                                 }
-                            }
 
-                            // This message appears only when no batch send or EAN update failed.
-                            if (!hasSendErrors && !silence)
+                                SmartApp.Logger.Info("UpdateStore finished successfully");
+                                Application.Exit();
+                            }
+                            catch (Exception ex)
                             {
-                                MessageBox.Show("Artigos actualizados com sucesso!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                                SmartApp.Logger.Error($"Exception in UpdateStore: {ex}");
+                                Console.WriteLine($"Error: {ex}");
+                                SmartApp.Engine.DataManager.Events.SingleStatusEnd("timer1");
+                                if (!silence)
+                                {
+                                    MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                }
+                                addLogFile("Store" + StoreID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Erro ao actualizar artigos! " + ex.Message);
+                                Application.Exit();
                             }
 
-                            SmartApp.Logger.Info("UpdateStore finished successfully");
-                            Application.Exit();
-                        }
-                        catch (Exception ex)
-                        {
-                            SmartApp.Logger.Error($"Exception in UpdateStore: {ex}");
-                            Console.WriteLine($"Error: {ex}");
-                            SmartApp.Engine.DataManager.Events.SingleStatusEnd("timer1");
-                            if (!silence)
-                            {
-                                MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                            }
-                            addLogFile("Store" + StoreID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Erro ao actualizar artigos! " + ex.Message);
-                            Application.Exit();
-                        }
-
-                        break;
+                            break;
+                    }
+                }
+                else
+                {
+                    // With no matching store nothing is sent, and the run exits below.
+                    SmartApp.Logger.Error("StoreID " + storeID + " not found in settings");
+                    Console.WriteLine("StoreID não encontrado");
                 }
             }
-            else
+            catch (Exception ex)
             {
-                // With no matching store nothing is sent, and the run exits below.
-                SmartApp.Logger.Error("StoreID " + storeID + " not found in settings");
-                Console.WriteLine("StoreID não encontrado");
+                // Settings that are missing, not JSON or lack a key end the run here, logged.
+                SmartApp.Logger.Error($"Exception in UpdateStore: {ex}");
+                if (!silence)
+                {
+                    MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                }
+                addLogFile("Store" + storeID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Erro ao actualizar artigos! " + ex.Message);
             }
 
             SmartApp.Logger.Info("UpdateStore exiting application");

@@ -37,11 +37,13 @@ namespace BravaVan.Core.Helpers
             info.FileName = serviceName;
             info.Arguments = argument;
             info.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
-            var process = new System.Diagnostics.Process();
-            process.StartInfo = info;
-            // The process is started and not awaited, and the Process object is never disposed.
-            // The method returns before the config file has been written.
-            process.Start();
+            using (var process = new System.Diagnostics.Process())
+            {
+                process.StartInfo = info;
+                // The process is started and not awaited; disposing releases only its handle.
+                // The method returns before the config file has been written.
+                process.Start();
+            }
         }
         #endregion
     }
