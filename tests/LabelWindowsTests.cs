@@ -210,6 +210,55 @@ namespace BravaVan.Tests
         }
 
         [UiFact]
+        public void Comunicar_NoStoreChecked_TheHiddenWindowComesBack()
+        {
+            Module(ApplicationModuleType.amtPOSKey);
+            bool? visible = null;
+            dialogs.On<FormComm>(f =>
+            {
+                Dialogs.Find<DataGridView>(f, "gridStores").Rows[0].Cells["checkBoxColumn"].Value = false;
+                Dialogs.Find<Button>(f, "buttonSave").PerformClick();
+                visible = f.Visible;
+                f.Close();
+            });
+            SaleEvents().RaiseOnMenuItem("BRAVAVAN");
+
+            Assert.True(visible);
+            Assert.Empty(server.Articles);
+        }
+
+        /// <summary>
+        /// The store's map sends the barcode as SKU and maps no price: every send still records a
+        /// price per item, keyed by the item id that the change filter joins on.
+        /// </summary>
+        [UiFact]
+        public void PriceRecords_KeyedByItem_WithoutAMappedPrice_AllTypedAndFull()
+        {
+            sample.Execute("UPDATE ConfGeneric SET SettingValue = replace(replace(SettingValue, '\"SKU\",\"Value\":\"ItemID\"', '\"SKU\",\"Value\":\"CodigoBarras\"'), '\"SALE_PRICE\",\"Value\":\"PrecoVendaCIVA\"', '\"SALE_PRICE\",\"Value\":\"\"')");
+            var records = "SELECT EntityID FROM UX_SD_ExtraData ORDER BY EntityID";
+
+            Assert.Equal("3 Artigos atualizados com sucesso!", Communicate(f => { }));
+            Assert.Contains("5601234000028", server.Articles["LOJA1"].Keys);
+            Assert.Equal(new[] { "A001", "A002", "A003" }, Column(records));
+
+            sample.Execute("DELETE FROM UX_SD_ExtraData");
+            dialogs.Texts.Clear();
+            boxes.Texts.Clear();
+            Assert.Equal("Artigo actulaizado com sucesso!", Communicate(f =>
+            {
+                Dialogs.Find<ComboBox>(f, "cbType").SelectedIndex = 2;
+                Dialogs.Find<TextBox>(f, "txtItemID").Text = "A002";
+            }));
+            Assert.Equal(new[] { "A002" }, Column(records));
+
+            dialogs.Texts.Clear();
+            boxes.Texts.Clear();
+            SaleEvents().RaiseOnMenuItem("BRAVAVAN.FULL");
+            Assert.Equal("Artigos atualizados com sucesso!", Answer());
+            Assert.Equal(new[] { "A001", "A002", "A003" }, Column(records));
+        }
+
+        [UiFact]
         public void BackOffice_ChildWindow_MenuOptions()
         {
             StartBackOffice();

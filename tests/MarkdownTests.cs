@@ -65,6 +65,30 @@ namespace BravaVan.Tests
                 .Select(k => ((Newtonsoft.Json.Linq.JValue)request.SelectToken(k)).Value));
         }
 
+        /// <summary>
+        /// Rule dates come back from the database as dates, read as text in the invariant culture:
+        /// a Portuguese machine reads them month-first too. A report query is one SELECT only.
+        /// </summary>
+        [UiFact]
+        public void RuleDates_ReadMonthFirstOnAPortugueseMachine_ReportQueryIsOneSelect()
+        {
+            var toDate = typeof(LabelStore).GetMethod("ToDate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("pt-PT");
+            try
+            {
+                Assert.Equal(new DateTime(2024, 4, 3), toDate.Invoke(null, new object[] { new DateTime(2024, 4, 3, 10, 30, 0) }));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.True(SqlEval.IsSafeSelect(" select ItemID from Item; ", out _));
+            Assert.False(SqlEval.IsSafeSelect("SELECT 1; DELETE FROM Item", out var reason));
+            Assert.Equal("Só SELECT é permitido.", reason);
+        }
+
         [UiFact]
         public void LayoutTypes_AndDiscountCaptions()
         {
@@ -117,6 +141,8 @@ namespace BravaVan.Tests
             sample.Execute("CREATE TABLE UXTaxFreeCountryCodes (ISO3 TEXT, NumCode INT, TaxFreeEligible INT); INSERT INTO UXTaxFreeCountryCodes VALUES ('GBR', 826, 0), ('AUT', 40, 0)");
             codes.Update();
             Assert.Equal(new[] { "GBR 1", "AUT 0" }, sample.Rows("SELECT ISO3 || ' ' || TaxFreeEligible FROM UXTaxFreeCountryCodes ORDER BY NumCode DESC").Select(r => (string)r[0]));
+            // A reprint answers the gross total with its pence, as the request sends it.
+            Assert.Equal(12.5, Newtonsoft.Json.JsonConvert.DeserializeObject<sage_etaxfree.Objects.GBRePrintResponse>("{\"TotalGrossAmount\":12.5}").TotalGrossAmount);
         }
     }
 }

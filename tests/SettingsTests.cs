@@ -207,6 +207,21 @@ namespace BravaVan.Tests
         }
 
         [UiFact]
+        public void SaaS_StoreWithoutFields_Loads_RowWithoutStores_GetsTheStore()
+        {
+            var settings = JObject.Parse((string)sample.Rows("SELECT SettingValue FROM ConfGeneric")[0][0]);
+            ((JObject)settings["Stores"][0]).Remove("Fields");
+            sample.Execute("UPDATE ConfGeneric SET SettingValue = @v", ("@v", settings.ToString()));
+            Open();
+            Choose("cbStores", "Loja 1");
+            Assert.Equal(new[] { "JLD", "LOJA1" }, new[] { Text("Company"), Text("txtStore") });
+
+            sample.Execute("UPDATE ConfGeneric SET SettingValue = '{}'");
+            events.RaiseOnSave(null);
+            Assert.Equal("LOJA1", (string)Stores().Single()["StoreCode"]);
+        }
+
+        [UiFact]
         public void Save_WithoutSettingsRow_WritesTheFirstOne()
         {
             sample.Execute("DELETE FROM ConfGeneric");
@@ -286,10 +301,15 @@ namespace BravaVan.Tests
             Assert.Equal("Solum OnPrem", Text("cbProvider"));
             Assert.Equal(root + "/dashboardWeb/common", Text("URL"));
             Fill("Company", "JLD2");
+            Fill("txtStore", "LOJA3");
             events.RaiseOnSave(null);
             Assert.Equal(new[] { "JLD", "JLD2" }, Stores().Select(s => (string)s["Company"]));
+            Assert.Equal("select 'LOJA3' as 'Store_Code', I.ItemID as ItemID from Item I", (string)Stores()[1]["QuerySQL"]);
 
             sample.Execute("DELETE FROM ConfGeneric");
+            events.RaiseOnSave(null);
+            Assert.Equal("2", (string)Stores().Single()["StoreID"]);
+            sample.Execute("UPDATE ConfGeneric SET SettingValue = '{}'");
             events.RaiseOnSave(null);
             Assert.Equal("2", (string)Stores().Single()["StoreID"]);
         }

@@ -183,7 +183,7 @@ namespace BravaVan.Sage50c
             {
                 var innerMsg = ssx.InnerException != null ? ssx.InnerException.Message : string.Empty;
                 SmartApp.LogController.RegisterError(ssx);
-                SmartApp.Engine.CoreGlobalSettings.MsgBoxFrontOffice(
+                SmartApp.Engine?.CoreGlobalSettings.MsgBoxFrontOffice(
                     "Message: " + ssx.Message + ". Source: " + ssx.Source + ". StackTrace: " + ssx.StackTrace + ". InnerException: " + innerMsg,
                     VBA.VbMsgBoxStyle.vbExclamation,
                     MsgTitle);

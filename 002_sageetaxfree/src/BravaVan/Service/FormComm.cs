@@ -60,6 +60,7 @@ namespace BravaVan.Service
         private IUIMenu uiMenuManager;
         private System.Windows.Forms.Timer _progressTimer;
         private readonly int _borderRadius = 30; // Raio dos cantos arredondados
+        private Size _regionSize;
 
         public InputSimulator InputSimulator { get; set; } = new InputSimulator();
 
@@ -453,7 +454,10 @@ namespace BravaVan.Service
             path.AddArc(new Rectangle(Width - radius, Height - radius, radius, radius), 0, 90); // Bottom-right corner
             path.AddArc(new Rectangle(0, Height - radius, radius, radius), 90, 90); // Bottom-left corner
             path.CloseFigure();
+            var old = Region;
             Region = new Region(path);
+            old?.Dispose();
+            path.Dispose();
         }
 
 
@@ -476,13 +480,8 @@ namespace BravaVan.Service
                     panel1.Height = 86;
                     panel2.Height = 309;
 
-                    // Win+Ctrl+O toggles the Windows on-screen keyboard. Each send flips its
-                    // current state, so it does not force the keyboard open.
-                    InputSimulator.Keyboard.ModifiedKeyStroke(
-                        new[] { VirtualKeyCode.LWIN, VirtualKeyCode.CONTROL }, // Win + Controle
-                        VirtualKeyCode.VK_O // Tecla "O"
-                    );
-
+                    // Focusing the touch ID field opens the on-screen keyboard: its Enter handler
+                    // sends Win+Ctrl+O once (a second send here would flip it shut again).
                     txtItemID2.Focus();
                     txtItemID2.SelectAll();
                     // The return skips the branch below that clears and hides the item fields.
@@ -675,7 +674,7 @@ namespace BravaVan.Service
                         foreach (var b in JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(jsonArticles))
                         {
                             string articleId = b["articleId"].ToString();
-                            string articlePrice = b["articlePrice"].ToString();
+                            string articlePrice = b["articlePrice"]?.ToString();
                             new toSQL(this.SmartApp).WriteExtraData("Item", articleId, "PRICE", StoreID, "Change Price", articlePrice);
                         }
 
@@ -866,102 +865,116 @@ namespace BravaVan.Service
                         // the bulk path, with @ItemID already replaced.
                         if (!string.IsNullOrEmpty(this.txtItemDescription.Text))
                         {
-                            // Narrows the configured query to the typed item. The query must
-                            // expose the item table as I.
-                            QuerySQL = $"{QuerySQL} and I.ItemID = '{this.txtItemID.Text.Replace("'", "''")}'";
-                            int recordsAffected = 0;
-                            int options = -1;
-                            var recordSet1 = SmartApp.Engine.DataManager.MainProvider.Execute(QuerySQL, ref recordsAffected, ref options);
-
-                            // When the query returns no row, nothing is sent and no message is
-                            // shown.
-                            if (!recordSet1.EOF) //itens encontrados.
+                            try
                             {
-                                // Criar uma barra de progresso visual
-                                _timer1 = new System.Windows.Forms.Timer();
-                                _timer1.Interval = 25;
-                                _timer1.Tick += (s, ee) =>
-                                {
-                                    int interval = (int)_timer1.Tag;
-                                    SmartApp.Engine.DataManager.Events.SingleStatusProgressValues(++interval, 100);
-                                    if (interval > 100) interval = 0;
-                                    _timer1.Tag = interval;
-                                };
-                                _timer1.Tag = 0;
-                                _timer1.Start();
-                                SmartApp.Engine.DataManager.Events.SingleStatusStart("timer1", 1510008, 100);
-                                foreach (var field in fields)
-                                {
-                                    if (!string.IsNullOrWhiteSpace(field.Name))
-                                    {
-                                        object value;
-                                        try
-                                        {
-                                            // A configured column missing from the result is
-                                            // skipped instead of aborting the single-item send.
-                                            value = recordSet1.Fields[field.Value].Value; // força o acesso
-                                        }
-                                        catch
-                                        {
-                                            continue;
-                                        }
+                                // Narrows the configured query to the typed item. The query must
+                                // expose the item table as I.
+                                QuerySQL = $"{QuerySQL} and I.ItemID = '{this.txtItemID.Text.Replace("'", "''")}'";
+                                int recordsAffected = 0;
+                                int options = -1;
+                                var recordSet1 = SmartApp.Engine.DataManager.MainProvider.Execute(QuerySQL, ref recordsAffected, ref options);
 
-                                        if (value != null && value != DBNull.Value)
+                                // When the query returns no row, nothing is sent and no message is
+                                // shown.
+                                if (!recordSet1.EOF) //itens encontrados.
+                                {
+                                    // Criar uma barra de progresso visual
+                                    _timer1 = new System.Windows.Forms.Timer();
+                                    _timer1.Interval = 25;
+                                    _timer1.Tick += (s, ee) =>
+                                    {
+                                        int interval = (int)_timer1.Tag;
+                                        SmartApp.Engine.DataManager.Events.SingleStatusProgressValues(++interval, 100);
+                                        if (interval > 100) interval = 0;
+                                        _timer1.Tag = interval;
+                                    };
+                                    _timer1.Tag = 0;
+                                    _timer1.Start();
+                                    SmartApp.Engine.DataManager.Events.SingleStatusStart("timer1", 1510008, 100);
+                                    foreach (var field in fields)
+                                    {
+                                        if (!string.IsNullOrWhiteSpace(field.Name))
                                         {
-                                            ((IDictionary<string, object>)article)[field.Name] = value.ToString();
+                                            object value;
+                                            try
+                                            {
+                                                // A configured column missing from the result is
+                                                // skipped instead of aborting the single-item send.
+                                                value = recordSet1.Fields[field.Value].Value; // força o acesso
+                                            }
+                                            catch
+                                            {
+                                                continue;
+                                            }
+
+                                            if (value != null && value != DBNull.Value)
+                                            {
+                                                ((IDictionary<string, object>)article)[field.Name] = value.ToString();
+                                            }
                                         }
                                     }
+
+                                    // The article is built from the first row only, so a query that
+                                    // returns several rows per item sends just the first.
+                                    string resultReceive = await provider.SendNewItem(Company, StoreCode, article);
+
+                                    SmartApp.Logger.Debug($"Resposta da API: {resultReceive}");
+                                    Console.WriteLine($"Resposta da API: {resultReceive}");
+
+                                    // Success is detected by this exact substring in the raw response.
+                                    // Any other JSON spacing or a numeric responseCode counts as a
+                                    // failure.
+                                    if (resultReceive.Contains("\"responseCode\":\"200\""))
+                                    {
+                                        SmartFramework.Sage50c.EF.UX_SD_SyncLogs SDLog = new SmartFramework.Sage50c.EF.UX_SD_SyncLogs();
+
+                                        SDLog.Entity = "Item";
+                                        SDLog.EntityID = this.txtItemID.Text;
+                                        SDLog.Key1 = "PRICE";
+                                        SDLog.Key2 = StoreID;
+                                        SDLog.Value = $"Comunicação de Item [{this.txtItemID.Text} - {this.txtItemDescription.Text}]";
+                                        SDLog.UserAlt = (int)SmartApp.Engine.SystemSettings.User.UserID;
+                                        SDLog.SessionID = (int)SmartApp.Engine.SystemSettings.TillSession.SessionID;
+                                        SDLog.WorkstationID = (int)SmartApp.Engine.SystemSettings.WorkstationInfo.WorkstationID;
+
+                                        new FrameworkHelper(this.SmartApp).AddSyncLogV2(SDLog);
+
+                                        // An unmapped or NULL SALE_PRICE is recorded empty (the
+                                        // member was never set on the ExpandoObject).
+                                        ((IDictionary<string, object>)article).TryGetValue("SALE_PRICE", out var salePrice);
+                                        new toSQL(this.SmartApp).WriteExtraData("Item", this.txtItemID.Text, "PRICE", StoreID, "Change Price", (string)salePrice);
+
+                                        // Aplicar códigos de barras (EANs) após artigo estar actualizado
+                                        var eansList = await GetEansAsync(this.txtItemID.Text);
+
+                                        await provider.UpdateArticleBarcodes(Company, StoreCode, this.txtItemID.Text, eansList);
+
+                                        _timer1.Stop();
+                                        _timer1 = null;
+                                        SmartApp.Engine.DataManager.Events.SingleStatusEnd("timer1");
+
+                                        MessageBox.Show("Artigo actulaizado com sucesso!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                                    }
+                                    else
+                                    {
+                                        _timer1.Stop();
+                                        _timer1 = null;
+                                        SmartApp.Engine.DataManager.Events.SingleStatusEnd("timer1");
+
+                                        MessageBox.Show("Erro ao actualizar artigo! Consulte os logs para mais detalhes.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                    }
                                 }
+                            }
+                            catch (Exception ex)
+                            {
+                                // A failed send (a provider call that throws) stops the progress bar
+                                // and is reported; the window is shown again below.
+                                Console.WriteLine($"Error: {ex}");
+                                _timer1?.Stop();
+                                _timer1 = null;
+                                SmartApp.Engine.DataManager.Events.SingleStatusEnd("timer1");
 
-                                // The article is built from the first row only, so a query that
-                                // returns several rows per item sends just the first.
-                                string resultReceive = await provider.SendNewItem(Company, StoreCode, article);
-
-                                SmartApp.Logger.Debug($"Resposta da API: {resultReceive}");
-                                Console.WriteLine($"Resposta da API: {resultReceive}");
-
-                                // Success is detected by this exact substring in the raw response.
-                                // Any other JSON spacing or a numeric responseCode counts as a
-                                // failure.
-                                if (resultReceive.Contains("\"responseCode\":\"200\""))
-                                {
-                                    SmartFramework.Sage50c.EF.UX_SD_SyncLogs SDLog = new SmartFramework.Sage50c.EF.UX_SD_SyncLogs();
-
-                                    SDLog.Entity = "Item";
-                                    SDLog.EntityID = this.txtItemID.Text;
-                                    SDLog.Key1 = "PRICE";
-                                    SDLog.Key2 = StoreID;
-                                    SDLog.Value = $"Comunicação de Item [{this.txtItemID.Text} - {this.txtItemDescription.Text}]";
-                                    SDLog.UserAlt = (int)SmartApp.Engine.SystemSettings.User.UserID;
-                                    SDLog.SessionID = (int)SmartApp.Engine.SystemSettings.TillSession.SessionID;
-                                    SDLog.WorkstationID = (int)SmartApp.Engine.SystemSettings.WorkstationInfo.WorkstationID;
-
-                                    new FrameworkHelper(this.SmartApp).AddSyncLogV2(SDLog);
-
-                                    // SALE_PRICE must be one of the mapped field names with a
-                                    // non-null value. Reading a member that was never set on an
-                                    // ExpandoObject throws.
-                                    new toSQL(this.SmartApp).WriteExtraData("Item", this.txtItemID.Text, "PRICE", StoreID, "Change Price", article.SALE_PRICE);
-
-                                    // Aplicar códigos de barras (EANs) após artigo estar actualizado
-                                    var eansList = await GetEansAsync(this.txtItemID.Text);
-
-                                    await provider.UpdateArticleBarcodes(Company, StoreCode, this.txtItemID.Text, eansList);
-
-                                    _timer1.Stop();
-                                    _timer1 = null;
-                                    SmartApp.Engine.DataManager.Events.SingleStatusEnd("timer1");
-
-                                    MessageBox.Show("Artigo actulaizado com sucesso!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                                }
-                                else
-                                {
-                                    _timer1.Stop();
-                                    _timer1 = null;
-                                    SmartApp.Engine.DataManager.Events.SingleStatusEnd("timer1");
-
-                                    MessageBox.Show("Erro ao actualizar artigo! Consulte os logs para mais detalhes.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                                }
+                                MessageBox.Show("Erro ao actualizar artigo! Consulte os logs para mais detalhes.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                             }
                         }
                         else
@@ -1210,7 +1223,8 @@ namespace BravaVan.Service
                                             string articlePrice = b["articlePrice"]?.ToString();
 
                                             itemsSented.Add(new Tuple<string, string>(articleId, articlePrice));
-                                            new toSQL(this.SmartApp).WriteExtraData("Item", articleId, "PRICE", StoreID, "Change Price", articlePrice);
+                                            // Keyed by ITEM_ID, the key the "Alterações" change filter joins on.
+                                            new toSQL(this.SmartApp).WriteExtraData("Item", b["ITEM_ID"]?.ToString(), "PRICE", StoreID, "Change Price", articlePrice);
                                         }
 
                                         var SDLog = new SmartFramework.Sage50c.EF.UX_SD_SyncLogs
@@ -1241,7 +1255,7 @@ namespace BravaVan.Service
                                             EntityID = "ALL",
                                             Key1 = "PRICE",
                                             Key2 = StoreID,
-                                            Value = ($"{typeMessage} -  Nº artigos sem sucesso: {batch.Count}. Items: {string.Join(",", itemsNotSent)}").Substring(0, Math.Min(4000, ($"{typeMessage} -  Nº artigos sem sucesso: {batch.Count}. Items: {string.Join(",", itemsNotSent)}").Length)),
+                                            Value = ($"{typeMessage} -  Nº artigos sem sucesso: {batch.Count}. Items: {string.Join(",", itemsNotSent.Skip(itemsNotSent.Count - batch.Count))}").Substring(0, Math.Min(4000, ($"{typeMessage} -  Nº artigos sem sucesso: {batch.Count}. Items: {string.Join(",", itemsNotSent.Skip(itemsNotSent.Count - batch.Count))}").Length)),
                                             UserAlt = (int)this.SmartApp.Engine.SystemSettings.User.UserID,
                                             WorkstationID = (int)this.SmartApp.Engine.SystemSettings.WorkstationInfo.WorkstationID,
                                             SessionID = (int)this.SmartApp.Engine.SystemSettings.TillSession.SessionID
@@ -1289,6 +1303,12 @@ namespace BravaVan.Service
                         QuerySQL = null;
                     }
                 }
+            }
+
+            // No checked store with settings: the window hidden above comes back.
+            if (!this.Visible)
+            {
+                this.Show();
             }
         }
 
@@ -1436,14 +1456,19 @@ namespace BravaVan.Service
             if (!IsPOSTouch)
                 return;
 
-            // The region is rebuilt on every paint, so it follows any size change, such as the
-            // extra width and height added for touch.
-            SetRoundedRegion();
+            // The region is rebuilt when the size has changed since the last paint, such as the
+            // extra width and height added for touch (setting it repaints the window).
+            if (_regionSize != Size)
+            {
+                _regionSize = Size;
+                SetRoundedRegion();
+            }
 
             using (Pen pen = new Pen(Color.Gray, 2)) // Defina a cor e a espessura da borda
+            using (GraphicsPath border = GetRoundedPath())
             {
                 e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-                e.Graphics.DrawPath(pen, GetRoundedPath());
+                e.Graphics.DrawPath(pen, border);
             }
         }
 

@@ -136,8 +136,8 @@ namespace Sage50c.ItemHandler
         }
 
         /// <summary>
-        /// Blocks the save when the short description is null or empty; Success must be set on both
-        /// paths because the host reads it.
+        /// Blocks the save when the short description is null or empty (a deletion is not blocked);
+        /// Success must be set on both paths because the host reads it.
         /// </summary>
         private void myEvents_OnValidating(object Sender, ExtenderEventArgs e)
         {
@@ -145,7 +145,7 @@ namespace Sage50c.ItemHandler
             var item = data.get_Value("Data") as Item;
             var forDeletion = (bool)data.get_Value("ForDeletion");
 
-            if (string.IsNullOrEmpty(item.ShortDescription))
+            if (!forDeletion && string.IsNullOrEmpty(item.ShortDescription))
             {
                 e.result.ResultMessage = "P.f. preencha a descrição curta do artigo";
                 e.result.SetPropertyIgnoreCase("Success", false);

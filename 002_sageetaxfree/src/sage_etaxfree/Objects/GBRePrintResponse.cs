@@ -8,7 +8,7 @@ namespace sage_etaxfree.Objects
     public class GBRePrintResponse
     {
         public string NumericDocIdentifier { get; set; }
-        public int TotalGrossAmount { get; set; }
+        public double TotalGrossAmount { get; set; }
         public string Content { get; set; }
         public string MimeType { get; set; }
         public string Encoding { get; set; }

@@ -26,7 +26,7 @@ namespace sage_etaxfree.SQL
         /// declares ISO3 and NumCode, so the batch relies on a case-insensitive database collation
         /// to resolve them. The N'...' literals are converted to char(3) on insert, and every code
         /// shown is exactly three letters, so none are padded or cut. The NumCode values shown stay
-        /// well inside the smallint range of -32768 to 32767; the largest is 900. TaxFreeEligible
+        /// well inside the smallint range of -32768 to 32767; the largest is 894. TaxFreeEligible
         /// is 1 for eligible rows and 0 otherwise. GBR is inserted with 0 here, and Update is what
         /// sets it to 1 afterwards.
         /// </summary>
@@ -137,7 +137,7 @@ namespace sage_etaxfree.SQL
      
     INSERT [dbo].[UXTaxFreeCountryCodes] ([iso3], [numcode], [TaxFreeEligible]) VALUES (N'CZE', 203, 0)
      
-    INSERT [dbo].[UXTaxFreeCountryCodes] ([iso3], [numcode], [TaxFreeEligible]) VALUES (N'DEU', 280, 0)
+    INSERT [dbo].[UXTaxFreeCountryCodes] ([iso3], [numcode], [TaxFreeEligible]) VALUES (N'DEU', 276, 0)
      
     INSERT [dbo].[UXTaxFreeCountryCodes] ([iso3], [numcode], [TaxFreeEligible]) VALUES (N'DJI', 262, 1)
      
@@ -221,7 +221,7 @@ namespace sage_etaxfree.SQL
      
     INSERT [dbo].[UXTaxFreeCountryCodes] ([iso3], [numcode], [TaxFreeEligible]) VALUES (N'IDN', 360, 1)
 
-    INSERT [dbo].[UXTaxFreeCountryCodes] ([iso3], [numcode], [TaxFreeEligible]) VALUES (N'IMN', 900, 0)
+    INSERT [dbo].[UXTaxFreeCountryCodes] ([iso3], [numcode], [TaxFreeEligible]) VALUES (N'IMN', 833, 0)
      
     INSERT [dbo].[UXTaxFreeCountryCodes] ([iso3], [numcode], [TaxFreeEligible]) VALUES (N'IRL', 372, 0)
      
@@ -387,7 +387,7 @@ namespace sage_etaxfree.SQL
      
     INSERT [dbo].[UXTaxFreeCountryCodes] ([iso3], [numcode], [TaxFreeEligible]) VALUES (N'REU', 638, 0)
      
-    INSERT [dbo].[UXTaxFreeCountryCodes] ([iso3], [numcode], [TaxFreeEligible]) VALUES (N'ROM', 642, 0)
+    INSERT [dbo].[UXTaxFreeCountryCodes] ([iso3], [numcode], [TaxFreeEligible]) VALUES (N'ROU', 642, 0)
      
     INSERT [dbo].[UXTaxFreeCountryCodes] ([iso3], [numcode], [TaxFreeEligible]) VALUES (N'RUS', 643, 1)
      

@@ -56,9 +56,9 @@ namespace BravaVan.Sage50c.Forms
         {
             reason = null;
             string s = (sql ?? string.Empty).Trim();
-            // This checks only the leading keyword after trimming, so any text starting with
-            // SELECT passes, for example "SELECT 1".
-            if (s.Length < 6 || !s.StartsWith("SELECT", StringComparison.OrdinalIgnoreCase))
+            // The text must start with SELECT and hold one statement: a ';' before the end would
+            // let a further statement run after it.
+            if (s.Length < 6 || !s.StartsWith("SELECT", StringComparison.OrdinalIgnoreCase) || s.TrimEnd(';').Contains(";"))
             {
                 reason = "Só SELECT é permitido.";
                 return false;

@@ -232,10 +232,9 @@ namespace BravaVan.Sage50c.Forms
                 if(item.Id>0)sql.ExecuteCommand("UPDATE dbo.UX_SD_Tools_Header SET desig = '"+Esc(Clip(item.Name,200))+"', status = "+(item.Active?"1":"0")+" WHERE id = "+item.Id.ToString(CultureInfo.InvariantCulture)+" AND idType = 1");
                 else
                 {
-                    sql.ExecuteCommand("INSERT INTO dbo.UX_SD_Tools_Header (idType, status, desig) VALUES (1, "+(item.Active?"1":"0")+", '"+Esc(Clip(item.Name,200))+"')");
-                    // A new header's id is read back as the highest type-1 id straight after the
-                    // insert.
-                    item.Id=ToInt(sql.GetDataTable("SELECT ISNULL(MAX(id), 0) FROM dbo.UX_SD_Tools_Header WHERE idType = 1").Rows[0][0]);
+                    // The insert hands back the new header's own id (OUTPUT), so a rule saved at the
+                    // same time elsewhere cannot be taken for it.
+                    item.Id=ToInt(sql.GetDataTable("INSERT INTO dbo.UX_SD_Tools_Header (idType, status, desig) OUTPUT INSERTED.id VALUES (1, "+(item.Active?"1":"0")+", '"+Esc(Clip(item.Name,200))+"')").Rows[0][0]);
                 }
                 string payload="idType = "+item.DiscountType.ToString(CultureInfo.InvariantCulture)+", idPriceLine = "+item.PriceLineId.ToString(CultureInfo.InvariantCulture)+", idLanguage = 'PTG', tag = '"+Esc(Clip(item.Tag,6))+"', startDate = '"+item.Start.ToString("yyyy-MM-dd",CultureInfo.InvariantCulture)+"', endDate = '"+item.End.ToString("yyyy-MM-dd",CultureInfo.InvariantCulture)+"', value = "+item.Value.ToString(CultureInfo.InvariantCulture)+", LayoutID = '"+Esc(Clip(item.LayoutToUse,200))+"', validDays = "+item.Days.ToString(CultureInfo.InvariantCulture);
                 if(item.TagId>0)sql.ExecuteCommand("UPDATE dbo.UX_SD_Tools_Header_Tag SET "+payload+" WHERE id = "+item.TagId.ToString(CultureInfo.InvariantCulture));
@@ -770,7 +769,7 @@ namespace BravaVan.Sage50c.Forms
             // NULL or an unparseable value gives today. The time part is always dropped.
             if(value==null||value==DBNull.Value)return DateTime.Today;
             DateTime item;
-            return DateTime.TryParse(Convert.ToString(value,CultureInfo.InvariantCulture),out item)?item.Date:DateTime.Today;
+            return DateTime.TryParse(Convert.ToString(value,CultureInfo.InvariantCulture),CultureInfo.InvariantCulture,DateTimeStyles.None,out item)?item.Date:DateTime.Today;
         }
 
         static bool ToBool(object value)

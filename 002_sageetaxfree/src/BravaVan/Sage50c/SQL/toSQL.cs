@@ -48,6 +48,7 @@ namespace BravaVan.Sage50c.SQL
                 {
                     strsql = "UPDATE UX_SD_ExtraData SET Value = @Value, OtherValue = @OtherValue, DtAlt = @DtAlt, UserAlt = @UserAlt, WorkstationID = @WorkstationID, SessionID = @SessionID WHERE Key1 = @Key1 AND Key2 = @Key2 AND EntityID = @EntityID AND Entity = @Entity";
                 }
+                rs.Close();
 
                 using (var connection = SmartApp.DTO.OpenConnection())
                 {

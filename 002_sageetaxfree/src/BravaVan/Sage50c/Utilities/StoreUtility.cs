@@ -42,6 +42,7 @@ namespace BravaVan.Sage50c.Utilities
                string.Concat("Message: ", ex.Message, ". ",
                "InnerException: ", ex.InnerException != null ? ex.InnerException.Message : string.Empty, ". ",
                "StackTrace: ", ex.StackTrace, ".");
+                SmartApp.Logger.Error(msg);
             }
 
             return stores;
@@ -83,6 +84,7 @@ namespace BravaVan.Sage50c.Utilities
 
                 }
             }
+            m_Record.Close();
 
             return dtStores;
         }
@@ -248,6 +250,7 @@ namespace BravaVan.Sage50c.Utilities
                         {
                             SmartApp.Logger.Warn("Recordset is empty, skipping");
                         }
+                        recordset.Close();
                     }
                     catch (Exception e)
                     {

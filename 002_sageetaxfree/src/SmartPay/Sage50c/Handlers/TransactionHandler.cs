@@ -189,6 +189,7 @@ namespace SmartPay.Sage50c.Handlers
                     case POSFunctionID_ACTIONSLABEL:
                         var formAccoesEtiquetas = new FormActions(null, SmartApp);
                         formAccoesEtiquetas.ShowDialog();
+                        formAccoesEtiquetas.Dispose();
                         break;
                     case POSFunctionID_BRAVAVAN:
                     case POSFunctionID_UPDATELABEL:
@@ -202,21 +203,24 @@ namespace SmartPay.Sage50c.Handlers
                     case POSFunctionID_ASSIGN:
                         var formAssign = new FormAssignLabel(SmartApp, null);
                         formAssign.ShowDialog();
+                        formAssign.Dispose();
                         break;
                     case POSFunctionID_UNASSIGN:
                             var formUnAssign = new FormUnassignLabel(SmartApp, null);
                             formUnAssign.ShowDialog();
+                            formUnAssign.Dispose();
                             break;
                     case POSFunctionID_BLINK:
                             var formBlink = new FormBlinkLabel(SmartApp, null);
                             formBlink.ShowDialog();
+                            formBlink.Dispose();
                             break;
                 }
 
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Ocorreu um erro: " + ex.Message);
+                MessageBox.Show("Ocorreu um erro: " + ex.Message);
             }
         }
 

@@ -14,6 +14,7 @@ using Microsoft.CSharp.RuntimeBinder;
 using System.Drawing;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using System.Text.RegularExpressions;
 using System.Security.Cryptography;
 using BravaVan.Sage50c.Properties;
 
@@ -350,8 +351,11 @@ namespace BravaVan.Sage50c.Forms.Providers
                     {
                         cbLine.Text = priceLineRs.Fields["PriceLineId"].Value.ToString() + " - " + priceLineRs.Fields["Description"].Value.ToString();
                     }
+                    else
+                    {
+                        cbLine.Text = priceLine;
+                    }
                     priceLineRs.Close();
-                    cbLine.Text = priceLine;
 
                     // Setting Checked raises Inactive_CheckedChanged, which disables and greys the
                     // inputs.
@@ -373,7 +377,7 @@ namespace BravaVan.Sage50c.Forms.Providers
                     // A stored value that is no longer a column raises DataError, and
                     // gridFields_DataError absorbs it.
                     gridFields.Rows.Clear();
-                    foreach (var field in storeReceived.Fields)
+                    foreach (var field in storeReceived.Fields ?? new List<Field>())
                     {
                         gridFields.Rows.Add(field.Name, field.Value);
                     }
@@ -387,6 +391,7 @@ namespace BravaVan.Sage50c.Forms.Providers
 
                 }
             }
+            rs.Close();
         }
 
         private string[] GetColumns(string querySQL)
@@ -410,8 +415,10 @@ namespace BravaVan.Sage50c.Forms.Providers
                     items[i] = recordSet.Fields[i].Name;
                 }
 
+                recordSet.Close();
                 return items;
             }
+            recordSet.Close();
             return null;
         }
 
@@ -477,6 +484,7 @@ namespace BravaVan.Sage50c.Forms.Providers
             {
                 query = "UPDATE ConfGeneric set SettingValue = '" + jsonObject + "' where Key1 = 'BravaVan' and Key2 = '"+ safeIdStore + "'";
             }
+            rs.Close();
 
             int count = 0;
             int num = -1;
@@ -586,12 +594,12 @@ namespace BravaVan.Sage50c.Forms.Providers
                 }
             }
 
-            // Only the default marker or an empty literal is rewritten. For example, store code
-            // L01 gives "'L01' as 'Store_Code'". Once a code is written in, a later change of the
-            // code matches neither pattern.
+            // The default marker, an empty literal or the code written in by an earlier save is
+            // rewritten. For example, store code L01 gives "'L01' as 'Store_Code'".
             string safeStoreCode = txtStore.Text.Replace("'", "''");
             QuerySQL = QuerySQL.Replace("'STORE CODE' as 'Store_Code'", "'" + safeStoreCode + "' as 'Store_Code'");
             QuerySQL = QuerySQL.Replace("'' as 'Store_Code'", "'" + safeStoreCode + "' as 'Store_Code'");
+            QuerySQL = Regex.Replace(QuerySQL, "'(?:[^']|'')*' as 'Store_Code'", "'" + safeStoreCode.Replace("$", "$$") + "' as 'Store_Code'");
 
             var store = new Store();
             store.StoreID = idStore;
@@ -621,8 +629,11 @@ namespace BravaVan.Sage50c.Forms.Providers
 
                 StoreData storeData = JsonConvert.DeserializeObject<StoreData>(jsonCompleto);
 
-                // A record that exists but holds no Stores list leads to no write, yet Save still
-                // returns true.
+                // A record that exists but holds no Stores list gets one, so this store is written.
+                if (storeData != null && storeData.Stores == null)
+                {
+                    storeData.Stores = new List<Store>();
+                }
                 if (storeData != null && storeData.Stores != null)
                 {
                     Store storeToUpdate = null;
@@ -685,6 +696,7 @@ namespace BravaVan.Sage50c.Forms.Providers
                 int num = -1;
                 SmartApp.Engine.DataManager.MainProvider.Execute(insertQuery, ref count, ref num);
             }
+            rs.Close();
 
             return true;
         }
@@ -699,7 +711,7 @@ namespace BravaVan.Sage50c.Forms.Providers
         /// </summary>
         private void FormSolum_Load(object sender, EventArgs e)
         {
-            defaultCellStyle = new DataGridViewCellStyle();
+            defaultCellStyle = new DataGridViewCellStyle(gridFields.DefaultCellStyle);
             defaultCellStyle.BackColor = gridFields.DefaultCellStyle.BackColor;
 
             LoadData(storeSelected);

@@ -296,8 +296,11 @@ namespace BravaVan.Sage50c.Forms.Providers
                     {
                         cbLine.Text = priceLineSelected.Fields["PriceLineId"].Value.ToString() + " - " + priceLineSelected.Fields["Description"].Value.ToString();
                     }
+                    else
+                    {
+                        cbLine.Text = priceLine;
+                    }
                     priceLineSelected.Close();
-                    cbLine.Text = priceLine;
 
                     // Active "0" means inactive, the value Save writes when the box is ticked.
                     // Ticking it here also fires Inactive_CheckedChanged, which disables the
@@ -314,7 +317,7 @@ namespace BravaVan.Sage50c.Forms.Providers
 
                     //Preenche a grid a partir do json
                     gridFields.Rows.Clear();
-                    foreach (var field in store.Fields)
+                    foreach (var field in store.Fields ?? new List<Field>())
                     {
                         gridFields.Rows.Add(field.Name, field.Value);
                     }
@@ -326,6 +329,7 @@ namespace BravaVan.Sage50c.Forms.Providers
                         BuildGrid();
                 }
             }
+            signConfig.Close();
         }
 
         private string[] GetColumns(string querySQL)
@@ -351,9 +355,11 @@ namespace BravaVan.Sage50c.Forms.Providers
                 {
                     columns[i] = recordset.Fields[i].Name;
                 }
+                recordset.Close();
                 return columns;
             }
 
+            recordset.Close();
             return null;
         }
 
@@ -436,6 +442,7 @@ namespace BravaVan.Sage50c.Forms.Providers
             {
                 sql2 = "UPDATE ConfGeneric set SettingValue = '" + jsonValues + "' where Key1 = 'BravaVan' and Key2 = '" + safeIdStore + "'";
             }
+            signConfig.Close();
             provide.Execute(sql2, 0, -1);
         }
 
@@ -889,8 +896,8 @@ namespace BravaVan.Sage50c.Forms.Providers
 
         private void FormSolum_Load(object sender, EventArgs e)
         {
-            // Snapshot of the grid's normal cell colour, restored when Inactive is unticked.
-            defaultCellStyle = new DataGridViewCellStyle();
+            // Snapshot of the grid's normal cell style, restored when Inactive is unticked.
+            defaultCellStyle = new DataGridViewCellStyle(gridFields.DefaultCellStyle);
             defaultCellStyle.BackColor = gridFields.DefaultCellStyle.BackColor;
 
             // Store data loads here, not in the constructor, after the default cell style has been
@@ -1010,6 +1017,11 @@ namespace BravaVan.Sage50c.Forms.Providers
                 string jsonvalue = signConfig.Fields["SettingValue"].Value.ToString();
                 // Stored JSON that does not parse throws here.
                 var storesData = JsonConvert.DeserializeObject<StoreData>(jsonvalue);
+                // A record that holds no Stores list gets one, so this store is written.
+                if (storesData != null && storesData.Stores == null)
+                {
+                    storesData.Stores = new List<Store>();
+                }
 
                 if (storesData != null && storesData.Stores != null)
                 {
@@ -1084,6 +1096,7 @@ namespace BravaVan.Sage50c.Forms.Providers
                 provider2.Execute(insertSql, ref recordsAffected, ref commandType);
 
             }
+            signConfig.Close();
             return true;
         }
 
@@ -1159,7 +1172,7 @@ namespace BravaVan.Sage50c.Forms.Providers
 
                 // Remover o evento de formatação de células
                 gridFields.CellFormatting -= this.GridFields_CellFormatting;
-                // Restores the back colour captured in FormSolum_Load, replacing the grey cells
+                // Restores the cell style captured in FormSolum_Load, replacing the grey cells
                 // painted while inactive.
                 gridFields.DefaultCellStyle = defaultCellStyle;
             }

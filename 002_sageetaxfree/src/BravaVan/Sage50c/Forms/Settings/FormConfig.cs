@@ -52,6 +52,8 @@ namespace BravaVan.Sage50c.Forms.Settings
             urlJaldaZo.MouseEnter += Label_MouseEnter;
             urlJaldaZo.MouseLeave += Label_MouseLeave;
             ApplyShell();
+            // A provider panel taken off SubForm (Controls.Clear on every switch) is not used again.
+            SubForm.ControlRemoved += (s, e) => e.Control.Dispose();
         }
 
         private void ApplyShell()
@@ -250,13 +252,17 @@ namespace BravaVan.Sage50c.Forms.Settings
 
         private void Label_MouseEnter(object sender, System.EventArgs e)
         {
-            // The style argument replaces the font's current style rather than adding to it.
-            urlJaldaZo.Font = new Font(urlJaldaZo.Font, FontStyle.Bold);
+            // Bold is added to the current style (underline stays); the replaced font is released.
+            var font = urlJaldaZo.Font;
+            urlJaldaZo.Font = new Font(font, font.Style | FontStyle.Bold);
+            font.Dispose();
         }
 
         private void Label_MouseLeave(object sender, System.EventArgs e)
         {
-            urlJaldaZo.Font = new Font(urlJaldaZo.Font, FontStyle.Regular);
+            var font = urlJaldaZo.Font;
+            urlJaldaZo.Font = new Font(font, font.Style & ~FontStyle.Bold);
+            font.Dispose();
         }
 
         private void LoadStores()
@@ -405,8 +411,7 @@ namespace BravaVan.Sage50c.Forms.Settings
             }
             catch (Exception ex)
             {
-                // Errors go to the console only; the user sees no message.
-                System.Console.WriteLine("Ocorreu um erro: " + ex.Message);
+                MessageBox.Show("Ocorreu um erro: " + ex.Message, "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -464,6 +469,7 @@ namespace BravaVan.Sage50c.Forms.Settings
                     var jsonManager = new JsonManager();
 
                     var jsonValue = settings.Fields["SettingValue"].Value.ToString();
+                    settings.Close();
 
                     var _provider = jsonManager.GetFieldValue(jsonValue, "Stores", "StoreID", idStore, "Provider");
 
@@ -501,6 +507,10 @@ namespace BravaVan.Sage50c.Forms.Settings
                             cbProvider.SelectedIndex = 0;
                             break;
                     }
+                }
+                else
+                {
+                    settings.Close();
                 }
             }
             else
