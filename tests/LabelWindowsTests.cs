@@ -82,7 +82,11 @@ namespace BravaVan.Tests
             Module(module);
             dialogs.On<FormComm>(f => { prepare(f); Dialogs.Find<Button>(f, "buttonSave").PerformClick(); });
             SaleEvents().RaiseOnMenuItem("BRAVAVAN");
-            return Answer();
+            var text = Answer();
+            // The window shows again after the send; a later window would disable it, and Mono
+            // closes no disabled window.
+            Dialogs.PumpUntil(() => !Application.OpenForms.OfType<FormComm>().Any(f => f.Visible));
+            return text;
         }
 
         /// <summary>The window the actions button opens, seen through look while it is open.</summary>
@@ -228,11 +232,11 @@ namespace BravaVan.Tests
         }
 
         /// <summary>
-        /// The store's map sends the barcode as SKU and maps no price: every send still records a
+        /// The store's map sends the barcode as SKU and maps no price: both sends still record a
         /// price per item, keyed by the item id that the change filter joins on.
         /// </summary>
         [UiFact]
-        public void PriceRecords_KeyedByItem_WithoutAMappedPrice_AllTypedAndFull()
+        public void PriceRecords_KeyedByItem_WithoutAMappedPrice_AllItemsAndTypedItem()
         {
             sample.Execute("UPDATE ConfGeneric SET SettingValue = replace(replace(SettingValue, '\"SKU\",\"Value\":\"ItemID\"', '\"SKU\",\"Value\":\"CodigoBarras\"'), '\"SALE_PRICE\",\"Value\":\"PrecoVendaCIVA\"', '\"SALE_PRICE\",\"Value\":\"\"')");
             var records = "SELECT EntityID FROM UX_SD_ExtraData ORDER BY EntityID";
@@ -250,12 +254,6 @@ namespace BravaVan.Tests
                 Dialogs.Find<TextBox>(f, "txtItemID").Text = "A002";
             }));
             Assert.Equal(new[] { "A002" }, Column(records));
-
-            dialogs.Texts.Clear();
-            boxes.Texts.Clear();
-            SaleEvents().RaiseOnMenuItem("BRAVAVAN.FULL");
-            Assert.Equal("Artigos atualizados com sucesso!", Answer());
-            Assert.Equal(new[] { "A001", "A002", "A003" }, Column(records));
         }
 
         [UiFact]

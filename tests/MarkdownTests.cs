@@ -135,7 +135,7 @@ namespace BravaVan.Tests
         }
 
         [UiFact]
-        public void CountryCodes_Update_MarksTheUnitedKingdomTaxFreeEligible()
+        public void TaxFree_CountryCodesUpdate_MarksTheUnitedKingdomEligible_ReprintAmountKeepsPence()
         {
             var codes = new sage_etaxfree.SQL.CountryCodes(app);
             sample.Execute("CREATE TABLE UXTaxFreeCountryCodes (ISO3 TEXT, NumCode INT, TaxFreeEligible INT); INSERT INTO UXTaxFreeCountryCodes VALUES ('GBR', 826, 0), ('AUT', 40, 0)");

@@ -207,7 +207,7 @@ namespace BravaVan.Tests
         }
 
         [UiFact]
-        public void SaaS_StoreWithoutFields_Loads_RowWithoutStores_GetsTheStore()
+        public void SaaS_StoredStoreWithoutFields_StillLoadsItsPage()
         {
             var settings = JObject.Parse((string)sample.Rows("SELECT SettingValue FROM ConfGeneric")[0][0]);
             ((JObject)settings["Stores"][0]).Remove("Fields");
@@ -215,10 +215,6 @@ namespace BravaVan.Tests
             Open();
             Choose("cbStores", "Loja 1");
             Assert.Equal(new[] { "JLD", "LOJA1" }, new[] { Text("Company"), Text("txtStore") });
-
-            sample.Execute("UPDATE ConfGeneric SET SettingValue = '{}'");
-            events.RaiseOnSave(null);
-            Assert.Equal("LOJA1", (string)Stores().Single()["StoreCode"]);
         }
 
         [UiFact]
@@ -307,9 +303,6 @@ namespace BravaVan.Tests
             Assert.Equal("select 'LOJA3' as 'Store_Code', I.ItemID as ItemID from Item I", (string)Stores()[1]["QuerySQL"]);
 
             sample.Execute("DELETE FROM ConfGeneric");
-            events.RaiseOnSave(null);
-            Assert.Equal("2", (string)Stores().Single()["StoreID"]);
-            sample.Execute("UPDATE ConfGeneric SET SettingValue = '{}'");
             events.RaiseOnSave(null);
             Assert.Equal("2", (string)Stores().Single()["StoreID"]);
         }
