@@ -1,6 +1,5 @@
 using SmartFramework.Sage50c.Interfaces;
 using static SmartFramework.Sage50c.SmartApp;
-using System.Linq;
 
 namespace BravaVan.Core.Helpers
 {

@@ -24,7 +24,7 @@ namespace BravaVan.Core.Interfaces
         Task<string> SendNewItem(string company, string storeID, dynamic articleData);
         Task<string> SendAllItems(string company, string storeID, string jsonArticles);
         Task<string> AssignLabel(string company, string storeID, string ArticleList);
-        Task<string> UnassignlLabel(string company, string storeID, string labelID);
+        Task<string> UnassignLabel(string company, string storeID, string labelID);
         Task<string> BlinkLabel(string company, string storeID, string jsonData);
         Task<LabelModel> GetLabelInfo(string company, string storeID, string labelID);
         /// <summary>

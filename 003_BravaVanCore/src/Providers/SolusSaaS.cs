@@ -109,7 +109,7 @@ namespace BravaVan.Core.Providers
         public Task<string> AssignLabel(string company, string storeID, string ArticleList) =>
             Send(HttpMethod.Post, CommonUrl + "/labels/link" + Query(company, storeID), ArticleList, null);
 
-        public Task<string> UnassignlLabel(string company, string storeID, string labelID) =>
+        public Task<string> UnassignLabel(string company, string storeID, string labelID) =>
             Send(HttpMethod.Post, CommonUrl + "/labels/unlink" + Query(company, storeID), JsonConvert.SerializeObject(new { labelList = new[] { labelID } }), null);
 
         public Task<string> BlinkLabel(string company, string storeID, string jsonData) =>

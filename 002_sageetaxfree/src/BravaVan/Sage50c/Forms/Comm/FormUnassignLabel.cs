@@ -16,7 +16,7 @@ namespace BravaVan.Sage50c.Forms.Comm
 
         protected override Task<string> CallProvider(SolusSaaS provider, string company, string storeCode, string labelCode, string itemID)
         {
-            return provider.UnassignlLabel(company, storeCode, labelCode);
+            return provider.UnassignLabel(company, storeCode, labelCode);
         }
     }
 }
