@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.Design;
 using System.Diagnostics;
 using System.Linq;
 using SmartFramework.Core.Utilities;
@@ -12,17 +11,11 @@ using BravaVan.Core.Providers;
 using System.IO;
 using S50cData22;
 using ADODB;
-using SmartFramework.Sage50c;
 
 
-using SmartFramework.Sage50c.Interfaces;
 using SmartFramework.Sage50c.Helpers;
-using SmartFramework.Core.Models;
 using System.Threading.Tasks;
-using S50cSys22;
 using SmartFramework.Core.Extensions;
-using System.Security.Principal;
-using BravaVan.Core.Models;
 using SmartFramework.Sage50c.EF;
 
 
@@ -33,7 +26,7 @@ namespace BravaVan.Service
     {
         public static SmartFramework.Sage50c.SmartApp SmartApp = new SmartFramework.Sage50c.SmartApp();
         public bool silence;
-        public bool onyUpdate;
+        public bool onlyUpdate;
         public bool noLog = false;
 
         public static string SyncStoreID = "0";
@@ -125,13 +118,9 @@ namespace BravaVan.Service
             {
                 // Only the first argument that yields a store ID other than "0" sets StoreID.
                 // Later s= arguments are ignored.
-                switch (StoreID)
+                if (StoreID == "0")
                 {
-                    case "0":
-                        StoreID = getStoreID(args[idx].ToLower());
-                        break;
-                    default:
-                        break;
+                    StoreID = getStoreID(args[idx].ToLower());
                 }
                 if (args[idx].ToLower() == "-s")
                 {
@@ -139,7 +128,7 @@ namespace BravaVan.Service
                 }
                 if (args[idx].ToLower() == "-u")
                 {
-                    onyUpdate = true;
+                    onlyUpdate = true;
                 }
                 if (args[idx].ToLower() == "-l")
                 {
@@ -169,7 +158,7 @@ namespace BravaVan.Service
             }
             catch (Exception) { }
 
-            return default(System.Reflection.Assembly);
+            return null;
         }
 
         private Timer _progressTimer;
@@ -190,9 +179,7 @@ namespace BravaVan.Service
 
         private void FormService_Load(object sender, EventArgs e)
         {
-            string appFriendlyName = "BravaVan";
-
-            appFriendlyName = "BravaVanSage";
+            string appFriendlyName = "BravaVanSage";
             SmartApp.Init("", appFriendlyName, FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion, false, true, false, Environment.UserInteractive, false, false, null);
 
             SmartApp._appName = "BravaVan";
@@ -456,7 +443,7 @@ namespace BravaVan.Service
                     string user = store["User"].ToString();
                     string psw = CryptoUtility.Decrypt(store["Password"].ToString(), CryptoUtility.GenericKey);
                     string company = store["Company"].ToString();
-                    string store_ = store["StoreCode"].ToString();
+                    string storeCode = store["StoreCode"].ToString();
                     string active = store["Active"].ToString();
                     string priceLine = store["PriceLine"].ToString();
                     int numberItemsBatch = 0;
@@ -481,7 +468,7 @@ namespace BravaVan.Service
                     // out items that have no UX_SD_ExtraData row. HrAlt is read as a fraction of a
                     // day: 0.5 * 86400 = 43200 seconds, formatted as 12:00:00. Both sides are compared
                     // as yyyy-mm-dd hh:mm:ss text.
-                    if (onyUpdate)
+                    if (onlyUpdate)
                     {
                         strQuerySQL += @"	    AND EXISTS (
             SELECT 1 
@@ -491,7 +478,7 @@ namespace BravaVan.Service
             AND i.ItemID = i2.ItemID
         )";
                         descriptionValue = "Comunicação de alterações";
-                        SmartApp.Logger.Info("onyUpdate enabled, updated QuerySQL for changes only");
+                        SmartApp.Logger.Info("onlyUpdate enabled, updated QuerySQL for changes only");
                     }
 
 
@@ -506,8 +493,6 @@ namespace BravaVan.Service
                         // the run ends without sending.
                         case "Solum SaaS":
                         case "Solum ESL":
-                            new SolusSaaS(url, url2, user, psw);
-
                             try
                             {
 
@@ -641,7 +626,7 @@ namespace BravaVan.Service
                                     // A new provider is created for each batch.
                                     var solusProvider = new SolusSaaS(url, url2, user, psw);
                                     SmartApp.Logger.Info("Sending articles to SolusSaaS API");
-                                    var response = await solusProvider.SendAllItems(company, store_, strdata);
+                                    var response = await solusProvider.SendAllItems(company, storeCode, strdata);
                                     SmartApp.Logger.Info("API response: " + response);
 
                                     // Success is judged from the response text only. Any non-blank
@@ -683,10 +668,7 @@ namespace BravaVan.Service
                                                     continue;
                                                 }
 
-                                                if (!eansByItemId.TryGetValue(itemId, out var eans))
-                                                {
-                                                    eans = null;
-                                                }
+                                                eansByItemId.TryGetValue(itemId, out var eans);
 
                                                 // Articles without EANs in POSIdentity are left out of
                                                 // the barcode update.
@@ -698,7 +680,7 @@ namespace BravaVan.Service
                                                 mappingItems.Add(new SolusSaaS.BarcodeMappingItem
                                                 {
                                                     articleId = articleId,
-                                                    stationCode = store_,
+                                                    stationCode = storeCode,
                                                     eans = eans
                                                 });
                                             }
