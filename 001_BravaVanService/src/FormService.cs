@@ -703,7 +703,7 @@ namespace BravaVan.Service
                                                     SmartApp.Logger.Error("Error updating EANs: " + eansResponse);
                                                     if (!silence)
                                                     {
-                                                        MessageBox.Show("Erro ao actualizar EANs dos artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                                        MessageBox.Show("Erro ao actualizar EANs dos artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                                     }
                                                     addLogFile("Store" + StoreID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Erro ao actualizar EANs em lote! " + eansResponse);
                                                     continue;
@@ -744,7 +744,7 @@ namespace BravaVan.Service
                                         SmartApp.Logger.Error("Error updating articles: " + response);
                                         if (!silence)
                                         {
-                                            MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                            MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                         }
                                         addLogFile("Store" + StoreID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Erro ao actualizar artigos! " + response);
                                     }
@@ -753,7 +753,7 @@ namespace BravaVan.Service
                                 // This message appears only when no batch send or EAN update failed.
                                 if (!hasSendErrors && !silence)
                                 {
-                                    MessageBox.Show("Artigos actualizados com sucesso!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                                    MessageBox.Show("Artigos actualizados com sucesso!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Information);
                                 }
 
                                 SmartApp.Logger.Info("UpdateStore finished successfully");
@@ -766,7 +766,7 @@ namespace BravaVan.Service
                                 SmartApp.Engine.DataManager.Events.SingleStatusEnd("timer1");
                                 if (!silence)
                                 {
-                                    MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                    MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 }
                                 addLogFile("Store" + StoreID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Erro ao actualizar artigos! " + ex.Message);
                                 Application.Exit();
@@ -788,7 +788,7 @@ namespace BravaVan.Service
                 SmartApp.Logger.Error($"Exception in UpdateStore: {ex}");
                 if (!silence)
                 {
-                    MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 addLogFile("Store" + storeID + "_log.txt", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - Erro ao actualizar artigos! " + ex.Message);
             }
