@@ -179,7 +179,9 @@ namespace BravaVan.Service
 
         private void FormService_Load(object sender, EventArgs e)
         {
-            string appFriendlyName = "BravaVanSage";
+            string appFriendlyName = "BravaVan";
+
+            appFriendlyName = "BravaVanSage";
             SmartApp.Init("", appFriendlyName, FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion, false, true, false, Environment.UserInteractive, false, false, null);
 
             SmartApp._appName = "BravaVan";
