@@ -96,11 +96,11 @@ namespace BravaVan.Service
         {
             InitializeComponent();
 
-            SmartApp.DirectoriesAssemblyResolve.ForEach(fe =>
+            SmartApp.DirectoriesAssemblyResolve.ForEach(directory =>
             {
                 // "#BaseDirectoryRoot#" is replaced by the drive root of the application
                 // directory, e.g. "C:\".
-                this.ListOfDirectories.Add(fe.Replace("#BaseDirectoryRoot#", this.BaseDirectoryRoot));
+                this.ListOfDirectories.Add(directory.Replace("#BaseDirectoryRoot#", this.BaseDirectoryRoot));
             });
             AppDomain.CurrentDomain.AssemblyResolve += CurrentDomain_AssemblyResolve;
 
