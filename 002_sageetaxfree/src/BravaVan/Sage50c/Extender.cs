@@ -54,7 +54,7 @@ namespace BravaVan.Sage50c
             // Each configured folder may contain the #BaseDirectoryRoot# token, which becomes the
             // drive root of the host's base directory. For example, "#BaseDirectoryRoot#Libs"
             // becomes "C:\Libs" when the host runs from C:\.
-            SmartApp.DirectoriesAssemblyResolve.ForEach(fe => ListOfDirectories.Add(fe.Replace("#BaseDirectoryRoot#", BaseDirectoryRoot)));
+            SmartApp.DirectoriesAssemblyResolve.ForEach(directory => ListOfDirectories.Add(directory.Replace("#BaseDirectoryRoot#", BaseDirectoryRoot)));
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             // Runs after the resolver is hooked, so resolving the framework types it inspects can
@@ -179,12 +179,12 @@ namespace BravaVan.Sage50c
                     return _systemHandler;
                 }
             }
-            catch (Exception ssx)
+            catch (Exception ex)
             {
-                var innerMsg = ssx.InnerException != null ? ssx.InnerException.Message : string.Empty;
-                SmartApp.LogController.RegisterError(ssx);
+                var innerMsg = ex.InnerException != null ? ex.InnerException.Message : string.Empty;
+                SmartApp.LogController.RegisterError(ex);
                 SmartApp.Engine?.CoreGlobalSettings.MsgBoxFrontOffice(
-                    "Message: " + ssx.Message + ". Source: " + ssx.Source + ". StackTrace: " + ssx.StackTrace + ". InnerException: " + innerMsg,
+                    "Message: " + ex.Message + ". Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + ". InnerException: " + innerMsg,
                     VBA.VbMsgBoxStyle.vbExclamation,
                     MsgTitle);
 

@@ -74,7 +74,7 @@ namespace Sage50c.ItemHandler
 
             // Pushes the saved item to the store service by its ID; anything but a true result
             // counts as failure.
-            var result = await new StoreUtility(SmartApp).UpdateItemAsync(item.ItemID.ToString()) == true;
+            var result = await new StoreUtility(SmartApp).UpdateItemAsync(item.ItemID.ToString());
 
             if (!result)
             {

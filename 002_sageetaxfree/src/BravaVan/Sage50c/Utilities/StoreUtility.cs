@@ -39,9 +39,9 @@ namespace BravaVan.Sage50c.Utilities
             catch (Exception ex)
             {
                 var msg = "GetListOfWorkstations " +
-               string.Concat("Message: ", ex.Message, ". ",
-               "InnerException: ", ex.InnerException != null ? ex.InnerException.Message : string.Empty, ". ",
-               "StackTrace: ", ex.StackTrace, ".");
+               "Message: " + ex.Message + ". " +
+               "InnerException: " + (ex.InnerException != null ? ex.InnerException.Message : string.Empty) + ". " +
+               "StackTrace: " + ex.StackTrace + ".";
                 SmartApp.Logger.Error(msg);
             }
 
@@ -50,13 +50,13 @@ namespace BravaVan.Sage50c.Utilities
 
         private DataTable GetStores()
         {
-            S50cData22.SQLBuilder SQLBuilder = new S50cData22.SQLBuilder();
-            SQLBuilder.TableName = "ConfGeneric";
-            SQLBuilder.AddTextKey("Key1", "BravaVan");
-            SQLBuilder.AddTextKey("Key2", "Settings");
+            S50cData22.SQLBuilder sqlBuilder = new S50cData22.SQLBuilder();
+            sqlBuilder.TableName = "ConfGeneric";
+            sqlBuilder.AddTextKey("Key1", "BravaVan");
+            sqlBuilder.AddTextKey("Key2", "Settings");
 
-            S50cData22.DataProvider m_DataProvider = SmartApp.Engine.DataManager.MainProvider;
-            ADODB.Recordset m_Record = m_DataProvider.ExecuteSelect(SQLBuilder);
+            S50cData22.DataProvider dataProvider = SmartApp.Engine.DataManager.MainProvider;
+            ADODB.Recordset recordset = dataProvider.ExecuteSelect(sqlBuilder);
             DataTable dtStores = new DataTable();
             dtStores.Columns.Add("Id", typeof(string));
             dtStores.Columns.Add("Loja", typeof(string));
@@ -66,10 +66,10 @@ namespace BravaVan.Sage50c.Utilities
 
             // Only the first matching ConfGeneric row is read; with no row, an empty table is
             // returned and UpdateItemAsync reports true without contacting any store.
-            if ((!m_Record.EOF))
+            if (!recordset.EOF)
             {
-                var setttings = JsonConvert.DeserializeObject<RootObject>(m_Record.Fields["SettingValue"].Value.ToString());
-                foreach (var item in setttings.Stores)
+                var settings = JsonConvert.DeserializeObject<RootObject>(recordset.Fields["SettingValue"].Value.ToString());
+                foreach (var item in settings.Stores)
                 {
                     // Active is compared as the string "1"; any other value, including a
                     // numeric-looking variant, leaves the store out.
@@ -84,7 +84,7 @@ namespace BravaVan.Sage50c.Utilities
 
                 }
             }
-            m_Record.Close();
+            recordset.Close();
 
             return dtStores;
         }
@@ -105,35 +105,35 @@ namespace BravaVan.Sage50c.Utilities
         public async Task<bool> UpdateItemAsync(string itemID)
         {
             SmartApp.Logger.Info($"UpdateItemAsync started for itemID={itemID}");
-            var result = GetStores();
-            SmartApp.Logger.Info($"Loaded stores: {result.Rows.Count}");
+            var stores = GetStores();
+            SmartApp.Logger.Info($"Loaded stores: {stores.Rows.Count}");
             var ok = true;
 
-            for (int i = 0; i < result.Rows.Count; i++)
+            for (int i = 0; i < stores.Rows.Count; i++)
             {
-                string settings = result.Rows[i]["Settings"].ToString();
+                string settings = stores.Rows[i]["Settings"].ToString();
                 SmartApp.Logger.Info($"Processing store row {i}, settings length: {settings?.Length}");
 
                 if (!string.IsNullOrEmpty(settings))
                 {
-                    var obj = JObject.Parse(settings);
+                    var storeJson = JObject.Parse(settings);
                     SmartApp.Logger.Info("Parsed store settings JSON");
 
-                    var storeId = obj["StoreID"].ToString();
-                    var provider = obj["Provider"].ToString();
-                    var url = obj["URL"].ToString();
-                    var url2 = obj["URL2"].ToString();
-                    var user = obj["User"].ToString();
+                    var storeId = storeJson["StoreID"].ToString();
+                    var provider = storeJson["Provider"].ToString();
+                    var url = storeJson["URL"].ToString();
+                    var url2 = storeJson["URL2"].ToString();
+                    var user = storeJson["User"].ToString();
                     // Password is stored encrypted inside the settings JSON and decrypted only
                     // here, just before the service client is built.
-                    var password = CryptoUtility.Decrypt(obj["Password"].ToString(), CryptoUtility.GenericKey);
-                    var company = obj["Company"].ToString();
-                    var storeCode = obj["StoreCode"].ToString();
-                    var active = obj["Active"].ToString();
-                    var priceLine = obj["PriceLine"].ToString();
+                    var password = CryptoUtility.Decrypt(storeJson["Password"].ToString(), CryptoUtility.GenericKey);
+                    var company = storeJson["Company"].ToString();
+                    var storeCode = storeJson["StoreCode"].ToString();
+                    var active = storeJson["Active"].ToString();
+                    var priceLine = storeJson["PriceLine"].ToString();
 
                     var safeItemID = itemID?.Replace("'", "''");
-                    var querySQL = obj["QuerySQL"].ToString();
+                    var querySQL = storeJson["QuerySQL"].ToString();
                     // Text substitution rather than parameters: @ItemID becomes a quoted literal
                     // with single quotes doubled, while @PriceLine and @StoreID are inserted
                     // unquoted, so the configured query must supply any quotes those need. For
@@ -147,7 +147,7 @@ namespace BravaVan.Sage50c.Utilities
                     querySQL += $" and I.ItemID = '{safeItemID}'";
                     SmartApp.Logger.Info($"Prepared QuerySQL: {querySQL}");
 
-                    var fields = obj["Fields"].ToObject<List<Field>>();
+                    var fields = storeJson["Fields"].ToObject<List<Field>>();
                     SmartApp.Logger.Info($"Loaded {fields.Count} fields for mapping");
 
                     IProvider providerMain = new SolusSaaS(url, url2, user, password);
@@ -213,19 +213,19 @@ namespace BravaVan.Sage50c.Utilities
                                 // The log key reads the "ID" column, while GetStores names it
                                 // "Id"; DataTable column lookup is case-insensitive, so both
                                 // resolve to the StoreID added there.
-                                var uX_SD_SyncLogs = new UX_SD_SyncLogs
+                                var syncLog = new UX_SD_SyncLogs
                                 {
                                     Entity = "Item",
                                     EntityID = itemID,
                                     Key1 = "PRICE",
-                                    Key2 = result.Rows[i]["ID"].ToString(),
+                                    Key2 = stores.Rows[i]["ID"].ToString(),
                                     Value = "Comunicação de Item [" + itemID + " - " + data.ITEM_NAME + "]",
                                     UserAlt = (int)SmartApp.Engine.SystemSettings.User.UserID,
                                     SessionID = (int)SmartApp.Engine.SystemSettings.TillSession.SessionID,
                                     WorkstationID = (int)SmartApp.Engine.SystemSettings.WorkstationInfo.WorkstationID
                                 };
 
-                                new FrameworkHelper(SmartApp).AddSyncLogV2(uX_SD_SyncLogs);
+                                new FrameworkHelper(SmartApp).AddSyncLogV2(syncLog);
 
                                 // A member never added to the ExpandoObject cannot be read back
                                 // and would throw, landing in the catch below. So SALE_PRICE, and

@@ -27,12 +27,12 @@ namespace SmartPay.Sage50c.Handlers
         /// Interval is 60000 ms, so each elapsed event fires once a minute. The setter replaces the
         /// shared instance for every SystemHandler.
         /// </summary>
-        static System.Timers.Timer _MBInavtiveReferenceser = new System.Timers.Timer(60000);
+        static System.Timers.Timer _mbInactiveReferencesTimer = new System.Timers.Timer(60000);
 
-        public static System.Timers.Timer MBInavtiveReferencesTimer
+        public static System.Timers.Timer MBInactiveReferencesTimer
         {
-            get { return _MBInavtiveReferenceser; }
-            set { _MBInavtiveReferenceser = value; }
+            get { return _mbInactiveReferencesTimer; }
+            set { _mbInactiveReferencesTimer = value; }
         }
         
         // references windows
@@ -189,8 +189,8 @@ namespace SmartPay.Sage50c.Handlers
 
                 case POSFunctionID_BRAVAVAN:
                 case POSFunctionID_UPDATELABEL:
-                    FormActions fa = new FormActions(null, SmartApp);
-                    fa.Show();
+                    FormActions formActions = new FormActions(null, SmartApp);
+                    formActions.Show();
                     break;
             }
             // Every id that is not a print id reaches FuncPOS, including ids that have no case

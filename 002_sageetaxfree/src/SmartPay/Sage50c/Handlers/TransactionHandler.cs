@@ -126,7 +126,7 @@ namespace SmartPay.Sage50c.Handlers
                 ItemTransaction itemTransaction = (ItemTransaction)arguments.get_Value("Data");
 
                 S50cDL22.DSODocument docProvider = SmartApp.Engine.DSOCache.DocumentProvider;
-                String transDocumentString = (String)itemTransaction.TransDocument;
+                String transDocumentString = itemTransaction.TransDocument;
                 String Employee = String.Empty;
                 docProvider.GetDocumentEx(transDocumentString, ref Employee);
 
@@ -193,12 +193,12 @@ namespace SmartPay.Sage50c.Handlers
                         break;
                     case POSFunctionID_BRAVAVAN:
                     case POSFunctionID_UPDATELABEL:
-                        var formactualets = new BravaVan.Service.FormComm(null, SmartApp, true);
-                        formactualets.ShowDialog();
+                        var formUpdateLabels = new BravaVan.Service.FormComm(null, SmartApp, true);
+                        formUpdateLabels.ShowDialog();
                         break;
                     case POSFunctionID_BRAVAVANFULL:
-                        var formactuallets = new BravaVan.Service.FormComm(null, SmartApp, true);
-                        formactuallets.Refresh_Store(true);
+                        var formUpdateAllLabels = new BravaVan.Service.FormComm(null, SmartApp, true);
+                        formUpdateAllLabels.Refresh_Store(true);
                         break;
                     case POSFunctionID_ASSIGN:
                         var formAssign = new FormAssignLabel(SmartApp, null);
@@ -292,14 +292,14 @@ namespace SmartPay.Sage50c.Handlers
             }
 
             // The number the next line would take. For example, 3 existing details give 4.
-            double countItens = _transactionManager.Transaction == null
+            double nextLineNumber = _transactionManager.Transaction == null
                 ? 1
                 : _transactionManager.Transaction.Details.Count + 1;
             string errorMessage;
 
             var specializedUtilities = new SmartFramework.Sage50c.Apps.SmartTOOLS.Utilities(SmartApp);
             SmartFramework.Core.Models.TagResponse detailResult =
-                specializedUtilities.GetAssociateTag(requestedMenu, itemCode, out errorMessage, countItens, sageWarehouse, sageTaxIncluded, sageQuantity);
+                specializedUtilities.GetAssociateTag(requestedMenu, itemCode, out errorMessage, nextLineNumber, sageWarehouse, sageTaxIncluded, sageQuantity);
 
             // Any message from GetAssociateTag counts as handled, even when a detail came back
             // with it.
