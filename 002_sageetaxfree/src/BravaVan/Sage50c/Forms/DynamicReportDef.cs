@@ -55,10 +55,10 @@ namespace BravaVan.Sage50c.Forms
         public static bool IsSafeSelect(string sql, out string reason)
         {
             reason = null;
-            string s = (sql ?? string.Empty).Trim();
+            string text = (sql ?? string.Empty).Trim();
             // The text must start with SELECT and hold one statement: a ';' before the end would
             // let a further statement run after it.
-            if (s.Length < 6 || !s.StartsWith("SELECT", StringComparison.OrdinalIgnoreCase) || s.TrimEnd(';').Contains(";"))
+            if (text.Length < 6 || !text.StartsWith("SELECT", StringComparison.OrdinalIgnoreCase) || text.TrimEnd(';').Contains(";"))
             {
                 reason = "Só SELECT é permitido.";
                 return false;

@@ -256,16 +256,16 @@ namespace BravaVan.Sage50c.Forms
         {
             EnsureTables(app);
             SQLUtility sql=new SQLUtility(app);
-            string p=string.IsNullOrWhiteSpace(prefix)?"#":prefix.Trim(); if(p.Length>2)p=p.Substring(0,2);
+            string tagPrefix=string.IsNullOrWhiteSpace(prefix)?"#":prefix.Trim(); if(tagPrefix.Length>2)tagPrefix=tagPrefix.Substring(0,2);
             // Up to 20 random tries are made against existing tags. After that, the fixed prefix
             // plus "0000" is returned without checking.
             for(int i=0;i<20;i++)
             {
-                string random=Guid.NewGuid().ToString("N").Substring(0,6-p.Length).ToUpperInvariant();
-                string tag=p+random;
+                string random=Guid.NewGuid().ToString("N").Substring(0,6-tagPrefix.Length).ToUpperInvariant();
+                string tag=tagPrefix+random;
                 if(!TagTaken(sql,tag,0))return tag;
             }
-            return p+"0000";
+            return tagPrefix+"0000";
         }
 
         /// <summary>
@@ -357,8 +357,7 @@ namespace BravaVan.Sage50c.Forms
             if(concrete==null||string.IsNullOrEmpty(concrete._connectionString)||projectId<=0)return;
             try
             {
-                SQLUtility check=new SQLUtility(app);
-                if(check.GetDataTable("SELECT TOP 1 ItemID FROM UX_SD_RepoItems WHERE [Description] = 'MarkDownSample' OR ItemID = '"+SampleLayoutId+"'").Rows.Count>0)
+                if(new SQLUtility(app).GetDataTable("SELECT TOP 1 ItemID FROM UX_SD_RepoItems WHERE [Description] = 'MarkDownSample' OR ItemID = '"+SampleLayoutId+"'").Rows.Count>0)
                 {
                     ReplaceShippedSample(concrete);
                     return;
@@ -592,8 +591,7 @@ namespace BravaVan.Sage50c.Forms
         {
             EnsureSampleLayout(app,projectId);
             List<LayoutOption> result=new List<LayoutOption>();
-            DataTable rows;
-            rows=new SQLUtility(app).GetDataTable("SELECT CONVERT(varchar(100), ItemID), [Description], [Type] FROM UX_SD_RepoItems WHERE ProjectID IN (0, "+projectId.ToString(CultureInfo.InvariantCulture)+") AND [Type] IN ('ll/project/lbl', 'll/project/crd') ORDER BY [Description]");
+            DataTable rows=new SQLUtility(app).GetDataTable("SELECT CONVERT(varchar(100), ItemID), [Description], [Type] FROM UX_SD_RepoItems WHERE ProjectID IN (0, "+projectId.ToString(CultureInfo.InvariantCulture)+") AND [Type] IN ('ll/project/lbl', 'll/project/crd') ORDER BY [Description]");
             foreach(DataRow row in rows.Rows)
             {
                 string id=Cell(row,0);
@@ -694,9 +692,9 @@ namespace BravaVan.Sage50c.Forms
         {
             // "card" is checked before "list", so a value containing both counts as card. Anything
             // unknown counts as a label.
-            string item=(value??string.Empty).Trim().ToLowerInvariant();
-            if(item.IndexOf("card",StringComparison.Ordinal)>=0||item=="crd")return "card";
-            if(item.IndexOf("list",StringComparison.Ordinal)>=0||item=="lst")return "list";
+            string normalized=(value??string.Empty).Trim().ToLowerInvariant();
+            if(normalized.IndexOf("card",StringComparison.Ordinal)>=0||normalized=="crd")return "card";
+            if(normalized.IndexOf("list",StringComparison.Ordinal)>=0||normalized=="lst")return "list";
             return "label";
         }
 
@@ -745,31 +743,31 @@ namespace BravaVan.Sage50c.Forms
             // NULL and anything that is not an invariant integer give 0. Decimals such as "1.5"
             // also give 0.
             if(value==null||value==DBNull.Value)return 0;
-            int item;
-            return int.TryParse(Convert.ToString(value,CultureInfo.InvariantCulture),NumberStyles.Integer,CultureInfo.InvariantCulture,out item)?item:0;
+            int parsed;
+            return int.TryParse(Convert.ToString(value,CultureInfo.InvariantCulture),NumberStyles.Integer,CultureInfo.InvariantCulture,out parsed)?parsed:0;
         }
 
         static decimal ToDecimal(object value)
         {
             if(value==null||value==DBNull.Value)return 0M;
-            decimal item;
-            return decimal.TryParse(Convert.ToString(value,CultureInfo.InvariantCulture),NumberStyles.Number,CultureInfo.InvariantCulture,out item)?item:0M;
+            decimal parsed;
+            return decimal.TryParse(Convert.ToString(value,CultureInfo.InvariantCulture),NumberStyles.Number,CultureInfo.InvariantCulture,out parsed)?parsed:0M;
         }
 
         // Só usado para legado sem validDays: não calcula validade por aproximação a mais (31/Mar a 1/Abr = 1, não 2).
         static int DaysBetween(DateTime start,DateTime end)
         {
-            int item=(int)(end.Date-start.Date).TotalDays;
+            int days=(int)(end.Date-start.Date).TotalDays;
             // A zero or negative gap gives 7, the same default Prepare uses.
-            return item>=1?item:7;
+            return days>=1?days:7;
         }
 
         static DateTime ToDate(object value)
         {
             // NULL or an unparseable value gives today. The time part is always dropped.
             if(value==null||value==DBNull.Value)return DateTime.Today;
-            DateTime item;
-            return DateTime.TryParse(Convert.ToString(value,CultureInfo.InvariantCulture),CultureInfo.InvariantCulture,DateTimeStyles.None,out item)?item.Date:DateTime.Today;
+            DateTime parsed;
+            return DateTime.TryParse(Convert.ToString(value,CultureInfo.InvariantCulture),CultureInfo.InvariantCulture,DateTimeStyles.None,out parsed)?parsed.Date:DateTime.Today;
         }
 
         static bool ToBool(object value)
@@ -782,8 +780,8 @@ namespace BravaVan.Sage50c.Forms
 
         static string Clip(string value,int max)
         {
-            string item=value??string.Empty;
-            return item.Length<=max?item:item.Substring(0,max);
+            string text=value??string.Empty;
+            return text.Length<=max?text:text.Substring(0,max);
         }
 
         static string Esc(string value)
