@@ -64,7 +64,7 @@ namespace BravaVan.Service
 
         public InputSimulator InputSimulator { get; set; } = new InputSimulator();
 
-        private static bool itemIsFindind = false;
+        private static bool itemIsFinding = false;
         public string SettingValue;
         readonly double totalOfPoints = -1;
         readonly double pointsValue = -1;
@@ -133,55 +133,55 @@ namespace BravaVan.Service
         }
         bool ItemFind()
         {
-            QuickSearch S = null;
+            QuickSearch quickSearch = null;
             bool result = false;
 
             try
             {
                 // This static flag blocks re-entry across all instances. A second call while a
                 // search is still open returns false without opening another one.
-                if (!itemIsFindind)
+                if (!itemIsFinding)
                 {
-                    itemIsFindind = true;
-                    S = SmartApp.Engine.CreateQuickSearch(QuickSearchViews.qsvItem);
-                    clsCollection V1 = new clsCollection();
+                    itemIsFinding = true;
+                    quickSearch = SmartApp.Engine.CreateQuickSearch(QuickSearchViews.qsvItem);
+                    clsCollection searchParameters = new clsCollection();
 
-                    V1.add(SmartApp.Engine.SystemSettings.QuickSearchDefaults.WarehouseID, "@WarehouseID");
-                    V1.add(SmartApp.Engine.SystemSettings.QuickSearchDefaults.PriceLineID, "@PriceLineID");
-                    V1.add(SmartApp.Engine.SystemSettings.QuickSearchDefaults.LanguageID, "@LanguageID");
-                    V1.add(SmartApp.Engine.SystemSettings.QuickSearchDefaults.DisplayDiscontinued, "@Discontinued");
+                    searchParameters.add(SmartApp.Engine.SystemSettings.QuickSearchDefaults.WarehouseID, "@WarehouseID");
+                    searchParameters.add(SmartApp.Engine.SystemSettings.QuickSearchDefaults.PriceLineID, "@PriceLineID");
+                    searchParameters.add(SmartApp.Engine.SystemSettings.QuickSearchDefaults.LanguageID, "@LanguageID");
+                    searchParameters.add(SmartApp.Engine.SystemSettings.QuickSearchDefaults.DisplayDiscontinued, "@Discontinued");
 
                     if (SmartApp.Engine.SystemSettings.StartUpInfo.UseItemSearchAlterCurrency)
                     {
-                        V1.add(SmartApp.Engine.SystemSettings.AlternativeCurrency.SaleExchange, "@ctxBaseCurrency");
+                        searchParameters.add(SmartApp.Engine.SystemSettings.AlternativeCurrency.SaleExchange, "@ctxBaseCurrency");
                     }
                     else
                     {
-                        V1.add(SmartApp.Engine.SystemSettings.QuickSearchDefaults.EuroConversionRate, "@ctxBaseCurrency");
+                        searchParameters.add(SmartApp.Engine.SystemSettings.QuickSearchDefaults.EuroConversionRate, "@ctxBaseCurrency");
                     }
 
-                    S.Parameters = V1;
+                    quickSearch.Parameters = searchParameters;
 
-                    if (S.SelectValue(null))
+                    if (quickSearch.SelectValue(null))
                     {
                         result = true;
-                        var itemSelectedString = S.ValueSelectedString();
+                        var itemSelectedString = quickSearch.ValueSelectedString();
                         // Setting both boxes fires their TextChanged handlers, which load the
                         // description and so enable the single-item path.
                         txtItemID.Text = itemSelectedString;
                         txtItemID2.Text = itemSelectedString;
                     }
 
-                    itemIsFindind = false;
+                    itemIsFinding = false;
                 }
             }
             catch (Exception e)
             {
-                itemIsFindind = false;
+                itemIsFinding = false;
                 MessageBox.Show(e.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
 
-            S = null;
+            quickSearch = null;
 
             return result;
         }
@@ -223,13 +223,13 @@ namespace BravaVan.Service
             menuItems.Add("OptionComm", "Comunicar").ActionType = ExtenderActionType.atFormAction;
             menuItems.Add("OptionExit", "Cancelar").ActionType = ExtenderActionType.atExit;
 
-            ExtenderMenuItem mI = menuItems.Add("xOpcoes", "Opções");
-            mI.GroupType = ExtenderGroupType.gMenuGroup;
-            mI.BeginGroup = true;
+            ExtenderMenuItem optionsGroup = menuItems.Add("xOpcoes", "Opções");
+            optionsGroup.GroupType = ExtenderGroupType.gMenuGroup;
+            optionsGroup.BeginGroup = true;
 
-            mI.ChildItems.Add("OptionItem", "Artigos");
-            mI.ChildItems.Add("OptionPortal", "Portal Solum");
-            mI.ChildItems.Add("OptionLogs", "Logs");
+            optionsGroup.ChildItems.Add("OptionItem", "Artigos");
+            optionsGroup.ChildItems.Add("OptionPortal", "Portal Solum");
+            optionsGroup.ChildItems.Add("OptionLogs", "Logs");
 
             childWindow.MenuItems = menuItems;
             childWindow.Init(this);
@@ -269,7 +269,7 @@ namespace BravaVan.Service
                     // start checked.
                     if (store.Active == "1")
                     {
-                        var recordSetStores = new toSQL(SmartApp).SearchDatabase("ConfStores",
+                        var storeDescription = new toSQL(SmartApp).SearchDatabase("ConfStores",
                                       new List<toSQL.SQLBuilderTextKey>
                                       {
                                          new toSQL.SQLBuilderTextKey {Key = "StoreID", Value = store.StoreID }
@@ -279,7 +279,6 @@ namespace BravaVan.Service
                         // The store is serialized back to JSON for the hidden Settings column,
                         // which buttonSave_Click parses again.
                         string jsonStore = JsonConvert.SerializeObject(store);
-                        dynamic storeDescription = recordSetStores;
                         gridStores.Rows.Add(true, store.StoreID + " - " + storeDescription, store.Provider, jsonStore);
                     }
                 }
@@ -497,7 +496,7 @@ namespace BravaVan.Service
                 }
 
 
-                // Clearing txtItemID fires textItemID_TextChanged, which empties both
+                // Clearing txtItemID fires txtItemID_TextChanged, which empties both
                 // descriptions. That is what sends the next run down the bulk path.
                 txtItemID.Text = "";
                 txtItemDescription.Text = string.Empty;
@@ -511,13 +510,13 @@ namespace BravaVan.Service
             }
         }
 
-        public async void Refresh_Store(bool full_Upadte = false)
+        public async void Refresh_Store(bool fullUpdate = false)
         {
 
             string storeID = SmartApp.Engine.SystemSettings.WorkstationInfo.StoreId.ToString();
 
             // 1. Obter a configuração geral com o provider
-            var recordSet = new toSQL(this.SmartApp).SearchDatabase("ConfGeneric",
+            var settingsJson = new toSQL(this.SmartApp).SearchDatabase("ConfGeneric",
                 new List<toSQL.SQLBuilderTextKey>
                 {
                         new toSQL.SQLBuilderTextKey { Key = "Key1",  Value = "BravaVan" },
@@ -525,13 +524,13 @@ namespace BravaVan.Service
                 }, "SettingValue");
 
             // An empty string means no BravaVan settings row exists.
-            if (recordSet == "")
+            if (settingsJson == "")
             {
                 MessageBox.Show("Configuração de loja não encontrada!\nContacte o Administrador.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
             }
 
-            var settingObject = JObject.Parse(recordSet);
+            var settingObject = JObject.Parse(settingsJson);
 
             var storesArray = settingObject["Stores"] as JArray;
 
@@ -560,10 +559,10 @@ namespace BravaVan.Service
                 QuerySQL = QuerySQL.Replace("@PriceLine", PriceLine);
                 QuerySQL = QuerySQL.Replace("@StoreID", StoreID);
 
-                if (!full_Upadte)
+                if (!fullUpdate)
                 {
                     // Same change filter as the "Alterações" option in buttonSave_Click. Without
-                    // full_Upadte, only items changed since their last recorded price are read.
+                    // fullUpdate, only items changed since their last recorded price are read.
                     QuerySQL = QuerySQL + " AND EXISTS ( SELECT 1 FROM item i2 INNER JOIN ux_sd_extradata ux ON i2.itemid=ux.EntityID WHERE CONCAT(CONVERT(VARCHAR(10), i.DtAlt, 120),' ', CAST(CONVERT(VARCHAR,DATEADD(SECOND, i.HrAlt*86400, 0),108) AS TIME)) > CONCAT(CONVERT(VARCHAR(10), ux.DtAlt, 120),' ', cast(ux.DtAlt as time)) AND i.ItemID = i2.ItemID)";
                 }
 
@@ -585,10 +584,10 @@ namespace BravaVan.Service
                             // The tag counts 1 to 101 and then wraps. When the tag is 100, the
                             // call reports 101 and the tag is stored as 0, so the status bar keeps
                             // cycling until stopped.
-                            int interval = (int)_timer1.Tag;
-                            SmartApp.Engine.DataManager.Events.SingleStatusProgressValues(++interval, 100);
-                            if (interval > 100) interval = 0;
-                            _timer1.Tag = interval;
+                            int progress = (int)_timer1.Tag;
+                            SmartApp.Engine.DataManager.Events.SingleStatusProgressValues(++progress, 100);
+                            if (progress > 100) progress = 0;
+                            _timer1.Tag = progress;
                         };
                         _timer1.Tag = 0;
                         _timer1.Start();
@@ -671,15 +670,15 @@ namespace BravaVan.Service
 
                         // The prices recorded here are read back from the payload just sent. The
                         // stored value therefore matches what the provider received.
-                        foreach (var b in JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(jsonArticles))
+                        foreach (var sentArticle in JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(jsonArticles))
                         {
-                            string articleId = b["articleId"].ToString();
-                            string articlePrice = b["articlePrice"]?.ToString();
+                            string articleId = sentArticle["articleId"].ToString();
+                            string articlePrice = sentArticle["articlePrice"]?.ToString();
                             new toSQL(this.SmartApp).WriteExtraData("Item", articleId, "PRICE", StoreID, "Change Price", articlePrice);
                         }
 
                         string caption = "BravaVan - Full Update";
-                        if (!full_Upadte)
+                        if (!fullUpdate)
                         {
                             caption = "BravaVan - Change Update";
                         }
@@ -704,7 +703,7 @@ namespace BravaVan.Service
             }
         }
 
-        private void textItemID_TextChanged(object sender, EventArgs e)
+        private void txtItemID_TextChanged(object sender, EventArgs e)
         {
             string sql = $@"select * from ItemNames where ItemID = '{txtItemID.Text.Replace("'", "''")}' and LanguageID='PTG'";
 
@@ -809,26 +808,26 @@ namespace BravaVan.Service
                     // The hidden Settings column holds the store's full JSON, written by
                     // LoadStores. Every connection value below comes from it, not from the
                     // database.
-                    var recordSetStores = gridStores.Rows[i].Cells["Settings"].Value.ToString();
-                    if (!string.IsNullOrEmpty(recordSetStores))
+                    var storeJson = gridStores.Rows[i].Cells["Settings"].Value.ToString();
+                    if (!string.IsNullOrEmpty(storeJson))
                     {
-                        var filter = JObject.Parse(recordSetStores);
+                        var storeObject = JObject.Parse(storeJson);
 
                         // Obter os valores das novas colunas (StoreID, Provider e Name)
-                        var StoreID = filter["StoreID"].ToString();
-                        var Provider = filter["Provider"].ToString();
-                        var URL = filter["URL"].ToString();
-                        var URL2 = filter["URL2"].ToString();
-                        var User = filter["User"].ToString();
-                        var Password = SmartFramework.Core.Utilities.CryptoUtility.Decrypt(filter["Password"].ToString(), SmartFramework.Core.Utilities.CryptoUtility.GenericKey);
-                        var Company = filter["Company"].ToString();
-                        var StoreCode = filter["StoreCode"].ToString();
-                        var Active = filter["Active"].ToString();
-                        var PriceLine = filter["PriceLine"].ToString();
-                        var QuerySQL = filter["QuerySQL"].ToString();
+                        var StoreID = storeObject["StoreID"].ToString();
+                        var Provider = storeObject["Provider"].ToString();
+                        var URL = storeObject["URL"].ToString();
+                        var URL2 = storeObject["URL2"].ToString();
+                        var User = storeObject["User"].ToString();
+                        var Password = SmartFramework.Core.Utilities.CryptoUtility.Decrypt(storeObject["Password"].ToString(), SmartFramework.Core.Utilities.CryptoUtility.GenericKey);
+                        var Company = storeObject["Company"].ToString();
+                        var StoreCode = storeObject["StoreCode"].ToString();
+                        var Active = storeObject["Active"].ToString();
+                        var PriceLine = storeObject["PriceLine"].ToString();
+                        var QuerySQL = storeObject["QuerySQL"].ToString();
                         // A missing or unparsable NumberItemsBatch becomes 0, which means one
                         // batch for all rows.
-                        var NumberItemsBatch = filter["NumberItemsBatch"] != null && int.TryParse(filter["NumberItemsBatch"].ToString(), out var parsedBatch) ? parsedBatch : 0;
+                        var NumberItemsBatch = storeObject["NumberItemsBatch"] != null && int.TryParse(storeObject["NumberItemsBatch"].ToString(), out var parsedBatch) ? parsedBatch : 0;
 
                         // @ItemID is replaced only when an ID was typed, with single quotes
                         // doubled inside the literal. Otherwise the placeholder stays in the query
@@ -853,10 +852,8 @@ namespace BravaVan.Service
                             typeMessage = "Comunicação de alterações";
                         }
 
-                        var fields = filter["Fields"].ToObject<List<BravaVan.Sage50c.Settings.Field>>();
-                        BravaVan.Core.Interfaces.IProvider provider = null;
-
-                        provider = new BravaVan.Core.Providers.SolusSaaS(URL, URL2, User, Password);
+                        var fields = storeObject["Fields"].ToObject<List<BravaVan.Sage50c.Settings.Field>>();
+                        BravaVan.Core.Interfaces.IProvider provider = new BravaVan.Core.Providers.SolusSaaS(URL, URL2, User, Password);
 
                         dynamic article = new ExpandoObject();
 
@@ -872,21 +869,21 @@ namespace BravaVan.Service
                                 QuerySQL = $"{QuerySQL} and I.ItemID = '{this.txtItemID.Text.Replace("'", "''")}'";
                                 int recordsAffected = 0;
                                 int options = -1;
-                                var recordSet1 = SmartApp.Engine.DataManager.MainProvider.Execute(QuerySQL, ref recordsAffected, ref options);
+                                var itemRecordSet = SmartApp.Engine.DataManager.MainProvider.Execute(QuerySQL, ref recordsAffected, ref options);
 
                                 // When the query returns no row, nothing is sent and no message is
                                 // shown.
-                                if (!recordSet1.EOF) //itens encontrados.
+                                if (!itemRecordSet.EOF) //itens encontrados.
                                 {
                                     // Criar uma barra de progresso visual
                                     _timer1 = new System.Windows.Forms.Timer();
                                     _timer1.Interval = 25;
                                     _timer1.Tick += (s, ee) =>
                                     {
-                                        int interval = (int)_timer1.Tag;
-                                        SmartApp.Engine.DataManager.Events.SingleStatusProgressValues(++interval, 100);
-                                        if (interval > 100) interval = 0;
-                                        _timer1.Tag = interval;
+                                        int progress = (int)_timer1.Tag;
+                                        SmartApp.Engine.DataManager.Events.SingleStatusProgressValues(++progress, 100);
+                                        if (progress > 100) progress = 0;
+                                        _timer1.Tag = progress;
                                     };
                                     _timer1.Tag = 0;
                                     _timer1.Start();
@@ -900,7 +897,7 @@ namespace BravaVan.Service
                                             {
                                                 // A configured column missing from the result is
                                                 // skipped instead of aborting the single-item send.
-                                                value = recordSet1.Fields[field.Value].Value; // força o acesso
+                                                value = itemRecordSet.Fields[field.Value].Value; // força o acesso
                                             }
                                             catch
                                             {
@@ -986,10 +983,10 @@ namespace BravaVan.Service
                                 _timer1.Interval = 25;
                                 _timer1.Tick += (s, ee) =>
                                 {
-                                    int interval = (int)_timer1.Tag;
-                                    SmartApp.Engine.DataManager.Events.SingleStatusProgressValues(++interval, 100);
-                                    if (interval > 100) interval = 0;
-                                    _timer1.Tag = interval;
+                                    int progress = (int)_timer1.Tag;
+                                    SmartApp.Engine.DataManager.Events.SingleStatusProgressValues(++progress, 100);
+                                    if (progress > 100) progress = 0;
+                                    _timer1.Tag = progress;
                                 };
                                 _timer1.Tag = 0;
                                 _timer1.Start();
@@ -1104,7 +1101,7 @@ namespace BravaVan.Service
                                     eansCache = await GetAllItemEansAsync(itemIds);
                                 }
 
-                                List<Tuple<string, string>> itemsSented = new List<Tuple<string, string>>();
+                                List<Tuple<string, string>> itemsSent = new List<Tuple<string, string>>();
                                 List<Tuple<string, string>> itemsNotSent = new List<Tuple<string, string>>();
 
                                 for (var start = 0; start < dynamicItems.Count; start += itemsPerBatch)
@@ -1157,10 +1154,10 @@ namespace BravaVan.Service
                                         {
                                             // Submeter EANs em lote
                                             var eansMappingBulk = new List<BravaVan.Core.Providers.SolusSaaS.BarcodeMappingItem>();
-                                            foreach (var b in batch)
+                                            foreach (var batchItem in batch)
                                             {
-                                                var articleIdStr = b.ContainsKey("articleId") ? b["articleId"]?.ToString() : null;
-                                                var itemIdStr = b.ContainsKey("ITEM_ID") ? b["ITEM_ID"]?.ToString() : null;
+                                                var articleIdStr = batchItem.ContainsKey("articleId") ? batchItem["articleId"]?.ToString() : null;
+                                                var itemIdStr = batchItem.ContainsKey("ITEM_ID") ? batchItem["ITEM_ID"]?.ToString() : null;
                                                 if (!string.IsNullOrWhiteSpace(articleIdStr) && !string.IsNullOrWhiteSpace(itemIdStr))
                                                 {
                                                     // Items with no barcodes in POSIdentity are left out
@@ -1193,10 +1190,10 @@ namespace BravaVan.Service
                                                     // counted as not sent. The continue then skips the
                                                     // price record and the success log for it, even
                                                     // though SendAllItems already accepted the articles.
-                                                    foreach (var b in batch)
+                                                    foreach (var batchItem in batch)
                                                     {
-                                                        string articleId = b["articleId"]?.ToString();
-                                                        string articlePrice = b["articlePrice"]?.ToString();
+                                                        string articleId = batchItem["articleId"]?.ToString();
+                                                        string articlePrice = batchItem["articlePrice"]?.ToString();
                                                         itemsNotSent.Add(new Tuple<string, string>(articleId, articlePrice));
                                                     }
 
@@ -1217,14 +1214,14 @@ namespace BravaVan.Service
                                             }
                                         }
 
-                                        foreach (var b in batch)
+                                        foreach (var batchItem in batch)
                                         {
-                                            string articleId = b["articleId"]?.ToString();
-                                            string articlePrice = b["articlePrice"]?.ToString();
+                                            string articleId = batchItem["articleId"]?.ToString();
+                                            string articlePrice = batchItem["articlePrice"]?.ToString();
 
-                                            itemsSented.Add(new Tuple<string, string>(articleId, articlePrice));
+                                            itemsSent.Add(new Tuple<string, string>(articleId, articlePrice));
                                             // Keyed by ITEM_ID, the key the "Alterações" change filter joins on.
-                                            new toSQL(this.SmartApp).WriteExtraData("Item", b["ITEM_ID"]?.ToString(), "PRICE", StoreID, "Change Price", articlePrice);
+                                            new toSQL(this.SmartApp).WriteExtraData("Item", batchItem["ITEM_ID"]?.ToString(), "PRICE", StoreID, "Change Price", articlePrice);
                                         }
 
                                         var SDLog = new SmartFramework.Sage50c.EF.UX_SD_SyncLogs
@@ -1242,10 +1239,10 @@ namespace BravaVan.Service
                                     }
                                     else
                                     {
-                                        foreach (var b in batch)
+                                        foreach (var batchItem in batch)
                                         {
-                                            string articleId = b["articleId"]?.ToString();
-                                            string articlePrice = b["articlePrice"]?.ToString();
+                                            string articleId = batchItem["articleId"]?.ToString();
+                                            string articlePrice = batchItem["articlePrice"]?.ToString();
                                             itemsNotSent.Add(new Tuple<string, string>(articleId, articlePrice));
                                         }
 
@@ -1271,10 +1268,10 @@ namespace BravaVan.Service
 
                                 // The count covers only items in batches that fully succeeded.
                                 // Failures show up only in the sync logs.
-                                MessageBox.Show($"{itemsSented.Count} Artigos atualizados com sucesso!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                                MessageBox.Show($"{itemsSent.Count} Artigos atualizados com sucesso!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                                 dynamicItems = null;
                                 eansCache = null;
-                                itemsSented = null;
+                                itemsSent = null;
                                 itemsNotSent = null;
                             }
                             catch (Exception ex)
@@ -1338,9 +1335,8 @@ namespace BravaVan.Service
             {
                 if (SmartApp.Engine.DSOCache.ItemProvider.ItemExist(value))
                 {
-                    Item displayedItem;
                     bool Exist = false;
-                    displayedItem = SmartApp.Engine.DSOCache.ItemProvider.GetItem(value, SmartApp.Engine.SystemSettings.BaseCurrency, ref Exist);
+                    Item displayedItem = SmartApp.Engine.DSOCache.ItemProvider.GetItem(value, SmartApp.Engine.SystemSettings.BaseCurrency, ref Exist);
                     MessageBox.Show($"ItemId={displayedItem.ItemID}\r\nItem Name={displayedItem.Description}");
                 }
             }
@@ -1588,7 +1584,7 @@ namespace BravaVan.Service
             this.txtItemID.Size = new System.Drawing.Size(98, 20);
             this.txtItemID.TabIndex = 124;
             this.txtItemID.Visible = false;
-            this.txtItemID.TextChanged += new System.EventHandler(this.textItemID_TextChanged);
+            this.txtItemID.TextChanged += new System.EventHandler(this.txtItemID_TextChanged);
             // 
             // btSearch
             // 
