@@ -80,10 +80,7 @@ namespace BravaVan.Sage50c.Forms.Providers
             // The resource holds JSON with QuerySQL and FieldsQuery. Only FieldsQuery, the default
             // column list, is used here.
             dynamic json = JsonConvert.DeserializeObject(Resources.DefaultQuerySQL);
-            string querySQL = json.QuerySQL;
-
-            string[] values = json.FieldsQuery.ToObject<string[]>();
-            return values;
+            return json.FieldsQuery.ToObject<string[]>();
         }
 
         //Preenche a configuração inicial com os campos do mapa a associar
@@ -175,7 +172,7 @@ namespace BravaVan.Sage50c.Forms.Providers
         /// them by exact name match. Only the first matching row gets the value, and saved names
         /// with no matching row are dropped.
         /// </summary>
-        private void BuildGrid2(List<string> solumFields)
+        private void BuildGridFromFields(List<string> solumFields)
         {
             // Limpar qualquer conteúdo anterior
             gridFields.Columns.Clear();
@@ -258,28 +255,27 @@ namespace BravaVan.Sage50c.Forms.Providers
                 if (store != null)
                 {
 
-                    var provider = store.Provider;
-                    var urlEndLess = store.URL;
-                    var urlEndLess2 = store.URL2;
-                    var sapUser = store.User;
-                    var sapPass = store.Password;
-                    var sapCompany = store.Company;
-                    var sapStore = store.StoreCode;
-                    var inactive = store.Active;
+                    var loginUrl = store.URL;
+                    var articlesUrl = store.URL2;
+                    var user = store.User;
+                    var encryptedPassword = store.Password;
+                    var company = store.Company;
+                    var storeCode = store.StoreCode;
+                    var active = store.Active;
                     var priceLine = store.PriceLine;
-                    var scriptsFolder2 = store.ScriptsFolder;
+                    var scriptsFolderPath = store.ScriptsFolder;
                     var numberItemsBatch = store.NumberItemsBatch;
                     this.QuerySQL = store.QuerySQL;
 
-                    URL.Text = urlEndLess;
-                    URL2.Text = urlEndLess2;
-                    User.Text = sapUser;
+                    URL.Text = loginUrl;
+                    URL2.Text = articlesUrl;
+                    User.Text = user;
                     // The password is stored encrypted and shown decrypted; Save encrypts it
                     // again.
-                    Password.Text = CryptoUtility.Decrypt(sapPass, CryptoUtility.GenericKey);
-                    Company.Text = sapCompany;
-                    txtStore.Text = sapStore;
-                    scriptsFolder.PathSelected = scriptsFolder2;
+                    Password.Text = CryptoUtility.Decrypt(encryptedPassword, CryptoUtility.GenericKey);
+                    Company.Text = company;
+                    txtStore.Text = storeCode;
+                    scriptsFolder.PathSelected = scriptsFolderPath;
                     // NumericUpDown throws ArgumentOutOfRangeException for a value outside
                     // Minimum..Maximum. The designer leaves these at the defaults of 0 and 100, so
                     // a stored batch size above 100 fails here.
@@ -288,10 +284,10 @@ namespace BravaVan.Sage50c.Forms.Providers
 
                     // Looks up the stored price line id to build the "id - description" text that
                     // LoadPriceLines gives each item.
-                    SQLBuilder sql2 = new SQLBuilder();
-                    sql2.TableName = "PriceLine";
-                    sql2.AddTextKey("PriceLineId", priceLine);
-                    var priceLineSelected = SmartApp.Engine.DataManager.MainProvider.ExecuteSelect(sql2);
+                    SQLBuilder priceLineSql = new SQLBuilder();
+                    priceLineSql.TableName = "PriceLine";
+                    priceLineSql.AddTextKey("PriceLineId", priceLine);
+                    var priceLineSelected = SmartApp.Engine.DataManager.MainProvider.ExecuteSelect(priceLineSql);
                     if (!priceLineSelected.EOF)
                     {
                         cbLine.Text = priceLineSelected.Fields["PriceLineId"].Value.ToString() + " - " + priceLineSelected.Fields["Description"].Value.ToString();
@@ -302,10 +298,10 @@ namespace BravaVan.Sage50c.Forms.Providers
                     }
                     priceLineSelected.Close();
 
-                    // Active "0" means inactive, the value Save writes when the box is ticked.
+                    // Active "0" means active, the value Save writes when the box is ticked.
                     // Ticking it here also fires Inactive_CheckedChanged, which disables the
                     // inputs.
-                    if (inactive == "0")
+                    if (active == "0")
                     {
                         Inactive.Checked = true;
                     }
@@ -340,12 +336,11 @@ namespace BravaVan.Sage50c.Forms.Providers
             querySQL = querySQL.Replace("@ItemID", "'1'");
             querySQL = querySQL.Replace("@PriceLine", "1");
             querySQL = querySQL.Replace("@StoreID", "1");
-            var sql = querySQL;
 
             int recordsAffected = 0;
             int commandType = -1;
 
-            var recordset = provider.Execute(sql, ref recordsAffected, ref commandType);
+            var recordset = provider.Execute(querySQL, ref recordsAffected, ref commandType);
 
             var columns = new string[recordset.Fields.Count];
 
@@ -371,20 +366,20 @@ namespace BravaVan.Sage50c.Forms.Providers
         private void UpdateStore(string idStore)
         {
             var provider = "Solum SaaS";
-            var urlEndLess = URL.Text;
-            var urlEndLess2 = URL2.Text;
-            var sapUser = User.Text;
-            var sapPass = CryptoUtility.Encrypt(Password.Text, CryptoUtility.GenericKey);
-            var sapCompany = Company.Text;
-            var sapStore = txtStore.Text;
-            var sapActive = "1";
+            var loginUrl = URL.Text;
+            var articlesUrl = URL2.Text;
+            var user = User.Text;
+            var encryptedPassword = CryptoUtility.Encrypt(Password.Text, CryptoUtility.GenericKey);
+            var company = Company.Text;
+            var storeCode = txtStore.Text;
+            var active = "1";
             // Needs a selected price line. LoadPriceLines selects the first one when any exist;
             // with none, SelectedItem is null and this cast fails.
             var priceLine = ((ComboboxItem)cbLine.SelectedItem).Value.ToString();
 
             if (Inactive.Checked == true)
             {
-                sapActive = "0";
+                active = "0";
             }
 
             //Obtem todos os Fields do grid
@@ -410,14 +405,14 @@ namespace BravaVan.Sage50c.Forms.Providers
             {
                 StoreID = idStore,
                 Provider = provider,
-                URL = urlEndLess,
-                URL2 = urlEndLess2,
-                User = sapUser,
-                Password = sapPass,
-                Company = sapCompany,
-                StoreCode = sapStore,
+                URL = loginUrl,
+                URL2 = articlesUrl,
+                User = user,
+                Password = encryptedPassword,
+                Company = company,
+                StoreCode = storeCode,
                 Fields = fields,
-                Active = sapActive,
+                Active = active,
                 PriceLine = priceLine,
                 QuerySQL = this.QuerySQL,
                 NumberItemsBatch = (int)NudNumberItemsBatch.Value,
@@ -436,14 +431,14 @@ namespace BravaVan.Sage50c.Forms.Providers
 
             // The select decides between INSERT for a new row and UPDATE for an existing one.
             var signConfig = SmartApp.Engine.DataManager.MainProvider.ExecuteSelect(sql);
-            var provide = SmartApp.Engine.DataManager.MainProvider;
-            string sql2 = "INSERT INTO ConfGeneric (key1,key2,SettingValue) values ('BravaVan','" + safeIdStore + "','" + jsonValues + "')";
+            var mainProvider = SmartApp.Engine.DataManager.MainProvider;
+            string saveSql = "INSERT INTO ConfGeneric (key1,key2,SettingValue) values ('BravaVan','" + safeIdStore + "','" + jsonValues + "')";
             if (!signConfig.EOF)
             {
-                sql2 = "UPDATE ConfGeneric set SettingValue = '" + jsonValues + "' where Key1 = 'BravaVan' and Key2 = '" + safeIdStore + "'";
+                saveSql = "UPDATE ConfGeneric set SettingValue = '" + jsonValues + "' where Key1 = 'BravaVan' and Key2 = '" + safeIdStore + "'";
             }
             signConfig.Close();
-            provide.Execute(sql2, 0, -1);
+            mainProvider.Execute(saveSql, 0, -1);
         }
 
         /// <summary>
@@ -454,15 +449,15 @@ namespace BravaVan.Sage50c.Forms.Providers
         {
             SQLBuilder sql = new SQLBuilder();
             sql.TableName = "PriceLine";
-            var count = SmartApp.Engine.DataManager.MainProvider.ExecuteSelect(sql);
+            var priceLines = SmartApp.Engine.DataManager.MainProvider.ExecuteSelect(sql);
 
-            while (!count.EOF)
+            while (!priceLines.EOF)
             {
-                cbLine.Items.Add(new ComboboxItem { Value = count.Fields["PriceLineId"].Value.ToString(), Text = count.Fields["PriceLineId"].Value.ToString() + " - " + count.Fields["Description"].Value.ToString() });
-                count.MoveNext();
+                cbLine.Items.Add(new ComboboxItem { Value = priceLines.Fields["PriceLineId"].Value.ToString(), Text = priceLines.Fields["PriceLineId"].Value.ToString() + " - " + priceLines.Fields["Description"].Value.ToString() });
+                priceLines.MoveNext();
             }
             if (cbLine.Items.Count > 0) { cbLine.SelectedIndex = 0; }
-            count.Close();
+            priceLines.Close();
         }
 
         private IContainer components = null;
@@ -928,14 +923,14 @@ namespace BravaVan.Sage50c.Forms.Providers
         /// </summary>
         public bool FormIsValid()
         {
-            var urlEndLess1 = URL.Text;
-            var urlEndLess2 = URL2.Text;
-            var sapUser = User.Text;
-            var sapPass = CryptoUtility.Encrypt(Password.Text, CryptoUtility.GenericKey);
-            var sapCompany = Company.Text;
-            var sapStore = txtStore.Text;
+            var loginUrl = URL.Text;
+            var articlesUrl = URL2.Text;
+            var user = User.Text;
+            var encryptedPassword = CryptoUtility.Encrypt(Password.Text, CryptoUtility.GenericKey);
+            var company = Company.Text;
+            var storeCode = txtStore.Text;
 
-            return !string.IsNullOrEmpty(urlEndLess1) && !string.IsNullOrEmpty(urlEndLess2) && !string.IsNullOrEmpty(sapUser) && !string.IsNullOrEmpty(sapPass) && !string.IsNullOrEmpty(sapCompany) && !string.IsNullOrEmpty(sapStore);
+            return !string.IsNullOrEmpty(loginUrl) && !string.IsNullOrEmpty(articlesUrl) && !string.IsNullOrEmpty(user) && !string.IsNullOrEmpty(encryptedPassword) && !string.IsNullOrEmpty(company) && !string.IsNullOrEmpty(storeCode);
         }
 
         /// <summary>
@@ -947,21 +942,21 @@ namespace BravaVan.Sage50c.Forms.Providers
         public bool Save(string idStore)
         {
             var provider = "Solum SaaS";
-            var urlEndLess1 = URL.Text;
-            var urlEndLess2 = URL2.Text;
-            var sapUser = User.Text;
-            var sapPass = CryptoUtility.Encrypt(Password.Text, CryptoUtility.GenericKey);
-            var sapCompany = Company.Text;
-            var sapStore = txtStore.Text;
-            var scriptsFolder2 = scriptsFolder.PathSelected.ToString();
-            var sapActive = "1";
-            var sapfieldIndex = FieldIndex;
+            var loginUrl = URL.Text;
+            var articlesUrl = URL2.Text;
+            var user = User.Text;
+            var encryptedPassword = CryptoUtility.Encrypt(Password.Text, CryptoUtility.GenericKey);
+            var company = Company.Text;
+            var storeCode = txtStore.Text;
+            var scriptsFolderPath = scriptsFolder.PathSelected.ToString();
+            var active = "1";
+            var fieldIndex = FieldIndex;
             // Same precondition as in UpdateStore: a price line must be selected.
             var priceLine = ((ComboboxItem)cbLine.SelectedItem).Value.ToString();
 
             if (Inactive.Checked == true)
             {
-                sapActive = "0";
+                active = "0";
             }
 
             //Obtem todos os Fields do grid
@@ -986,18 +981,18 @@ namespace BravaVan.Sage50c.Forms.Providers
             {
                 StoreID = idStore,
                 Provider = provider,
-                URL = urlEndLess1,
-                URL2 = urlEndLess2,
-                User = sapUser,
-                Password = sapPass,
-                Company = sapCompany,
-                StoreCode = sapStore,
+                URL = loginUrl,
+                URL2 = articlesUrl,
+                User = user,
+                Password = encryptedPassword,
+                Company = company,
+                StoreCode = storeCode,
                 Fields = fields,
-                Active = sapActive,
+                Active = active,
                 PriceLine = priceLine,
                 QuerySQL = this.QuerySQL,
-                FieldIndex = sapfieldIndex,
-                ScriptsFolder = scriptsFolder2,
+                FieldIndex = fieldIndex,
+                ScriptsFolder = scriptsFolderPath,
                 NumberItemsBatch = (int)NudNumberItemsBatch.Value
             };
 
@@ -1058,10 +1053,10 @@ namespace BravaVan.Sage50c.Forms.Providers
                         string updateSql = "UPDATE ConfGeneric SET SettingValue = '" + jsonvalue + "' WHERE Key1 = 'BravaVan' AND Key2 = 'Settings'";
 
                         // Executar o comando SQL
-                        S50cData22.DataProvider provider2 = this.SmartApp.Engine.DataManager.MainProvider;
+                        S50cData22.DataProvider dataProvider = this.SmartApp.Engine.DataManager.MainProvider;
                         int recordsAffected = 0;
                         int commandType = -1;
-                        provider2.Execute(updateSql, ref recordsAffected, ref commandType);
+                        dataProvider.Execute(updateSql, ref recordsAffected, ref commandType);
                     }
                     else
                     {
@@ -1073,27 +1068,27 @@ namespace BravaVan.Sage50c.Forms.Providers
                         jsonvalue = jsonvalue.Replace("'", "''");
 
                         string updateSql = "UPDATE ConfGeneric SET SettingValue = '" + jsonvalue + "' WHERE Key1 = 'BravaVan' AND Key2 = 'Settings'";
-                        S50cData22.DataProvider provider2 = this.SmartApp.Engine.DataManager.MainProvider;
+                        S50cData22.DataProvider dataProvider = this.SmartApp.Engine.DataManager.MainProvider;
                         int recordsAffected = 0;
                         int commandType = -1;
-                        provider2.Execute(updateSql, ref recordsAffected, ref commandType);
+                        dataProvider.Execute(updateSql, ref recordsAffected, ref commandType);
                     }
                 }
             }
             else
             {
-                var storesData2 = new StoreData { Stores = new List<Store> { newStore } };
-                string jsonValue = JsonConvert.SerializeObject(storesData2, Formatting.Indented);
+                var storesData = new StoreData { Stores = new List<Store> { newStore } };
+                string jsonValue = JsonConvert.SerializeObject(storesData, Formatting.Indented);
                 jsonValue = jsonValue.Replace("'", "''");
 
                 // Criar o comando SQL para inserir a nova configuração
                 string insertSql = "INSERT INTO ConfGeneric (Key1, Key2, SettingValue) VALUES ('BravaVan', 'Settings', '" + jsonValue + "')";
 
                 // Executar o comando SQL
-                S50cData22.DataProvider provider2 = this.SmartApp.Engine.DataManager.MainProvider;
+                S50cData22.DataProvider dataProvider = this.SmartApp.Engine.DataManager.MainProvider;
                 int recordsAffected = 0;
                 int commandType = -1;
-                provider2.Execute(insertSql, ref recordsAffected, ref commandType);
+                dataProvider.Execute(insertSql, ref recordsAffected, ref commandType);
 
             }
             signConfig.Close();
@@ -1115,9 +1110,9 @@ namespace BravaVan.Sage50c.Forms.Providers
         /// Expects JSON with QuerySQL, FieldIndex and FieldsQuery. The query dialog raises it on
         /// save, and LoadData calls it too.
         /// </summary>
-        private void UpdateSQL(string jasonValues)
+        private void UpdateSQL(string jsonValues)
         {
-            dynamic jsonResult = JsonConvert.DeserializeObject(jasonValues);
+            dynamic jsonResult = JsonConvert.DeserializeObject(jsonValues);
             QuerySQL = jsonResult.QuerySQL;
             FieldIndex = jsonResult.FieldIndex;
             string[] columns = jsonResult.FieldsQuery.ToObject<string[]>();
@@ -1219,7 +1214,7 @@ namespace BravaVan.Sage50c.Forms.Providers
         /// </summary>
         private void gridFields_DataError(object sender, DataGridViewDataErrorEventArgs e)
         {
-            var elencoMessage = e.Exception.Message;
+            var errorMessage = e.Exception.Message;
         }
 
         //Remoção dos dados no Datagrid com delete.
@@ -1255,7 +1250,7 @@ namespace BravaVan.Sage50c.Forms.Providers
                 try
                 {
                     var solumFields = await solusProvider.GetArticleFieldNames(this.Company.Text);
-                    BuildGrid2(solumFields);
+                    BuildGridFromFields(solumFields);
                     MessageBox.Show("Credenciais testadas com sucesso.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     foreach (var field in solumFields)
                     {
