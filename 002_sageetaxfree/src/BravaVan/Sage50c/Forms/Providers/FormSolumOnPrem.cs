@@ -135,7 +135,7 @@ namespace BravaVan.Sage50c.Forms.Providers
             comboBoxColumn.Items.Add("");
             // AddRange throws if newValues is null, which is what GetColumns returns for a query
             // with no fields.
-            comboBoxColumn.Items.AddRange((object[])newValues);
+            comboBoxColumn.Items.AddRange(newValues);
 
             // Restaurar os valores salvos
             foreach (var entry in savedValues)
@@ -327,7 +327,6 @@ namespace BravaVan.Sage50c.Forms.Providers
 
                 if (storeReceived != null)
                 {
-                    string provider = storeReceived.Provider;
                     string url = storeReceived.URL;
              
                     string company = storeReceived.Company;
@@ -369,9 +368,9 @@ namespace BravaVan.Sage50c.Forms.Providers
 
                     // Same JSON shape that FormQuery hands to UpdateSQL, so both paths refresh the
                     // combo the same way.
-                    var obj = new { QuerySQL = QuerySQL, FieldsQuery = columns, Columnlist = storeReceived.FieldIndex };
-                    string jsonObject = JsonConvert.SerializeObject(obj);
-                    UpdateSQL(jsonObject);
+                    var payload = new { QuerySQL = QuerySQL, FieldsQuery = columns, Columnlist = storeReceived.FieldIndex };
+                    string json = JsonConvert.SerializeObject(payload);
+                    UpdateSQL(json);
 
                     // Rows are added after the combo items were refreshed from the query columns.
                     // A stored value that is no longer a column raises DataError, and
@@ -402,10 +401,9 @@ namespace BravaVan.Sage50c.Forms.Providers
             querySQL = querySQL.Replace("@PriceLine", "1");
             querySQL = querySQL.Replace("@StoreID", "1");
 
-            string comando = querySQL;
-            int count = 0;
-            int num = -1;
-            Recordset recordSet = provider.Execute(comando, ref count, ref num);
+            int recordsAffected = 0;
+            int options = -1;
+            Recordset recordSet = provider.Execute(querySQL, ref recordsAffected, ref options);
 
             var items = new string[recordSet.Fields.Count];
             if (recordSet.Fields.Count > 0)
@@ -486,9 +484,9 @@ namespace BravaVan.Sage50c.Forms.Providers
             }
             rs.Close();
 
-            int count = 0;
-            int num = -1;
-            SmartApp.Engine.DataManager.MainProvider.Execute(query, ref count, ref num);
+            int recordsAffected = 0;
+            int options = -1;
+            SmartApp.Engine.DataManager.MainProvider.Execute(query, ref recordsAffected, ref options);
         }
 
         /// <summary>
@@ -612,10 +610,6 @@ namespace BravaVan.Sage50c.Forms.Providers
             store.PriceLine = priceLine;
             store.QuerySQL = QuerySQL;
 
-            // Left unescaped here. Quotes are doubled only on the final string that is
-            // concatenated into SQL.
-            string jsonObject = JsonConvert.SerializeObject(store, Newtonsoft.Json.Formatting.Indented);
-
             SQLBuilder sqlBuilder = new SQLBuilderClass();
             sqlBuilder.TableName = "ConfGeneric";
             sqlBuilder.AddTextKey("Key1", "BravaVan");
@@ -665,9 +659,9 @@ namespace BravaVan.Sage50c.Forms.Providers
 
                         string updateQuery = "UPDATE ConfGeneric SET SettingValue = '" + jsonCompleto + "' WHERE Key1 = 'BravaVan' AND Key2 = 'Settings'";
 
-                        int count = 0;
-                        int num = -1;
-                        SmartApp.Engine.DataManager.MainProvider.Execute(updateQuery, ref count, ref num);
+                        int recordsAffected = 0;
+                        int options = -1;
+                        SmartApp.Engine.DataManager.MainProvider.Execute(updateQuery, ref recordsAffected, ref options);
                     }
                     else
                     {
@@ -677,9 +671,9 @@ namespace BravaVan.Sage50c.Forms.Providers
 
                         string updateQuery = "UPDATE ConfGeneric SET SettingValue = '" + jsonCompleto + "' WHERE Key1 = 'BravaVan' AND Key2 = 'Settings'";
 
-                        int count2 = 0;
-                        int num2 = -1;
-                        SmartApp.Engine.DataManager.MainProvider.Execute(updateQuery, ref count2, ref num2);
+                        int recordsAffected = 0;
+                        int options = -1;
+                        SmartApp.Engine.DataManager.MainProvider.Execute(updateQuery, ref recordsAffected, ref options);
                     }
                 }
             }
@@ -692,9 +686,9 @@ namespace BravaVan.Sage50c.Forms.Providers
 
                 string insertQuery = "INSERT INTO ConfGeneric (Key1, Key2, SettingValue) VALUES ('BravaVan', 'Settings', '" + newJson + "')";
 
-                int count = 0;
-                int num = -1;
-                SmartApp.Engine.DataManager.MainProvider.Execute(insertQuery, ref count, ref num);
+                int recordsAffected = 0;
+                int options = -1;
+                SmartApp.Engine.DataManager.MainProvider.Execute(insertQuery, ref recordsAffected, ref options);
             }
             rs.Close();
 
@@ -725,9 +719,9 @@ namespace BravaVan.Sage50c.Forms.Providers
             }
         }
 
-        private void UpdateSQL(string jasonValues)
+        private void UpdateSQL(string jsonValues)
         {
-            dynamic jsonObject = JsonConvert.DeserializeObject<dynamic>(jasonValues);
+            dynamic jsonObject = JsonConvert.DeserializeObject<dynamic>(jsonValues);
 
             string sqlQuery = jsonObject.QuerySQL;
             string[] itemsArray = jsonObject.FieldsQuery.ToObject<string[]>();

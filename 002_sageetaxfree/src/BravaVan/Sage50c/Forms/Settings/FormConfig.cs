@@ -36,7 +36,7 @@ namespace BravaVan.Sage50c.Forms.Settings
         public S50cBL22.IUIMenu uiMenuManager;
         public App App { get; set; }
         public SmartApp SmartApp { get; set; }
-        public string StoreSelcted { get; set; } = "0";
+        public string StoreSelected { get; set; } = "0";
         
         public string idStore;
         public FormSolumSaaS SolumSaaS;
@@ -267,7 +267,7 @@ namespace BravaVan.Sage50c.Forms.Settings
 
         private void LoadStores()
         {
-            var dataProvider = (DataProvider)SmartApp.Engine.DataManager.MainProvider;
+            var dataProvider = SmartApp.Engine.DataManager.MainProvider;
 
             var sqlstoreconf = new SQLBuilder();
             sqlstoreconf.TableName = "ConfStores";
@@ -383,9 +383,9 @@ namespace BravaVan.Sage50c.Forms.Settings
                     break;
             }
 
-            // No provider chosen and StoreSelcted at "0" count as valid, so the screen can be
+            // No provider chosen and StoreSelected at "0" count as valid, so the screen can be
             // confirmed without configuring a store.
-            if (cbProvider.SelectedIndex == 0 && StoreSelcted == "0") valid = true;
+            if (cbProvider.SelectedIndex == 0 && StoreSelected == "0") valid = true;
 
             // The result is returned to the host by setting its Success property by name.
             result.SetPropertyIgnoreCase("Success", valid);
@@ -454,16 +454,16 @@ namespace BravaVan.Sage50c.Forms.Settings
                 cbProvider.SelectedIndex = 0;
                 SubForm.Controls.Clear();
                 cbProvider.Enabled = true;
-                var sqlboxDestination = new SQLBuilder();
-                sqlboxDestination.TableName = "ConfGeneric";
+                var sqlSettings = new SQLBuilder();
+                sqlSettings.TableName = "ConfGeneric";
                 // Settings for all stores live in one ConfGeneric row keyed BravaVan/Settings.
                 // Its SettingValue holds JSON such as {"Stores":[{"StoreID":"3","Provider":"Solum
                 // OnPrem"}]}.
-                sqlboxDestination.AddTextKey("Key1", "BravaVan");
-                sqlboxDestination.AddTextKey("Key2", "Settings");
+                sqlSettings.AddTextKey("Key1", "BravaVan");
+                sqlSettings.AddTextKey("Key2", "Settings");
 
-                var dataProvider = (DataProvider)SmartApp.Engine.DataManager.MainProvider;
-                var settings = dataProvider.ExecuteSelect(sqlboxDestination);
+                var dataProvider = SmartApp.Engine.DataManager.MainProvider;
+                var settings = dataProvider.ExecuteSelect(sqlSettings);
                 if (!settings.EOF)
                 {
                     var jsonManager = new JsonManager();
@@ -471,24 +471,24 @@ namespace BravaVan.Sage50c.Forms.Settings
                     var jsonValue = settings.Fields["SettingValue"].Value.ToString();
                     settings.Close();
 
-                    var _provider = jsonManager.GetFieldValue(jsonValue, "Stores", "StoreID", idStore, "Provider");
+                    var provider = jsonManager.GetFieldValue(jsonValue, "Stores", "StoreID", idStore, "Provider");
 
                     // If this store has no entry, or there is no settings row at all, the provider
                     // stays at the placeholder and enabled for a manual choice.
-                    if (_provider == null)
+                    if (provider == null)
                         return;
 
                     // A stored "Solum ESL" is shown and loaded as Solum SaaS.
-                    if (_provider == "Solum ESL")
+                    if (provider == "Solum ESL")
                     {
-                        _provider = "Solum SaaS";
+                        provider = "Solum SaaS";
                     }
 
                     // On a DropDownList combo, setting Text selects the item whose text matches,
                     // which raises cbProvider_SelectedIndexChanged.
-                    cbProvider.Text = _provider;
+                    cbProvider.Text = provider;
 
-                    switch (_provider)
+                    switch (provider)
                     {
                         case "Solum SaaS":
                             SubForm.Controls.Clear();
