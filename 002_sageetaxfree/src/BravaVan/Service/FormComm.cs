@@ -178,7 +178,7 @@ namespace BravaVan.Service
             catch (Exception e)
             {
                 itemIsFinding = false;
-                MessageBox.Show(e.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(e.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
 
             quickSearch = null;
@@ -526,7 +526,7 @@ namespace BravaVan.Service
             // An empty string means no BravaVan settings row exists.
             if (settingsJson == "")
             {
-                MessageBox.Show("Configuração de loja não encontrada!\nContacte o Administrador.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show("Configuração de loja não encontrada!\nContacte o Administrador.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
@@ -683,7 +683,7 @@ namespace BravaVan.Service
                             caption = "BravaVan - Change Update";
                         }
 
-                        MessageBox.Show("Artigos atualizados com sucesso!", caption, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                        MessageBox.Show("Artigos atualizados com sucesso!", caption, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
                     catch (Exception ex)
                     {
@@ -693,7 +693,7 @@ namespace BravaVan.Service
 
                         SmartApp.Engine.DataManager.Events.SingleStatusEnd("timer1");
 
-                        MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                 }
             }
@@ -950,7 +950,7 @@ namespace BravaVan.Service
                                         _timer1 = null;
                                         SmartApp.Engine.DataManager.Events.SingleStatusEnd("timer1");
 
-                                        MessageBox.Show("Artigo actulaizado com sucesso!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                                        MessageBox.Show("Artigo actulaizado com sucesso!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Information);
                                     }
                                     else
                                     {
@@ -958,7 +958,7 @@ namespace BravaVan.Service
                                         _timer1 = null;
                                         SmartApp.Engine.DataManager.Events.SingleStatusEnd("timer1");
 
-                                        MessageBox.Show("Erro ao actualizar artigo! Consulte os logs para mais detalhes.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                        MessageBox.Show("Erro ao actualizar artigo! Consulte os logs para mais detalhes.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                     }
                                 }
                             }
@@ -971,7 +971,7 @@ namespace BravaVan.Service
                                 _timer1 = null;
                                 SmartApp.Engine.DataManager.Events.SingleStatusEnd("timer1");
 
-                                MessageBox.Show("Erro ao actualizar artigo! Consulte os logs para mais detalhes.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                MessageBox.Show("Erro ao actualizar artigo! Consulte os logs para mais detalhes.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             }
                         }
                         else
@@ -1268,7 +1268,7 @@ namespace BravaVan.Service
 
                                 // The count covers only items in batches that fully succeeded.
                                 // Failures show up only in the sync logs.
-                                MessageBox.Show($"{itemsSent.Count} Artigos atualizados com sucesso!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                                MessageBox.Show($"{itemsSent.Count} Artigos atualizados com sucesso!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Information);
                                 dynamicItems = null;
                                 eansCache = null;
                                 itemsSent = null;
@@ -1282,7 +1282,7 @@ namespace BravaVan.Service
 
                                 SmartApp.Engine.DataManager.Events.SingleStatusEnd("timer1");
 
-                                MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                MessageBox.Show("Erro ao actualizar artigos!", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             }
                         }
 

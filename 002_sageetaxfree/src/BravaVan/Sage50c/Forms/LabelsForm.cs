@@ -96,11 +96,11 @@ namespace BravaVan.Sage50c.Forms
             try
             {
                 action();
-                if (done != null) MessageBox.Show(done, "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                if (done != null) MessageBox.Show(done, "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message, "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(ex.Message, "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -120,7 +120,7 @@ namespace BravaVan.Sage50c.Forms
             var rule = gridRules.CurrentRow?.DataBoundItem as LabelDef;
             if (rule == null)
             {
-                MessageBox.Show("Escolha uma regra.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show("Escolha uma regra.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
@@ -132,12 +132,12 @@ namespace BravaVan.Sage50c.Forms
                 string tag = LabelStore.Issue(SmartApp, rule.Id, itemID, validUntil, copies);
                 string file = WriteRequest(rule, tag, itemID, validUntil, copies);
                 PrintHookLogger.Info("Impressão " + tag + " artigo=" + itemID + " cópias=" + copies + " pedido=" + file);
-                MessageBox.Show("Código " + tag + " emitido.\nPedido de impressão: " + file, "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                MessageBox.Show("Código " + tag + " emitido.\nPedido de impressão: " + file, "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             catch (Exception ex)
             {
                 PrintHookLogger.Info("Impressão falhou: " + ex.Message);
-                MessageBox.Show(ex.Message, "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(ex.Message, "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

@@ -77,14 +77,14 @@ namespace BravaVan.Sage50c.Forms.Comm
             string itemID = txtItem.Text.Trim();
             if (labelCode == "")
             {
-                MessageBox.Show("Indique o código da etiqueta.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show("Indique o código da etiqueta.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
             var store = FindStore(SmartApp);
             if (store == null)
             {
-                MessageBox.Show("Configuração de loja não encontrada!\nContacte o Administrador.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show("Configuração de loja não encontrada!\nContacte o Administrador.", "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
@@ -118,7 +118,7 @@ namespace BravaVan.Sage50c.Forms.Comm
             });
 
             bool failed = string.IsNullOrWhiteSpace(result) || result.StartsWith("Falha", StringComparison.OrdinalIgnoreCase) || result.StartsWith("Erro", StringComparison.OrdinalIgnoreCase);
-            MessageBox.Show(result ?? string.Empty, "BravaVan", MessageBoxButtons.OK, failed ? MessageBoxIcon.Hand : MessageBoxIcon.Asterisk);
+            MessageBox.Show(result ?? string.Empty, "BravaVan", MessageBoxButtons.OK, failed ? MessageBoxIcon.Error : MessageBoxIcon.Information);
         }
 
         private void InitializeComponent()

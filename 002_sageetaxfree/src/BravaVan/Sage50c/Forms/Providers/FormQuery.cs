@@ -65,7 +65,7 @@ namespace BravaVan.Sage50c.Forms.Providers
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Erro ao executar a consulta:\n" + ex.Message, "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show("Erro ao executar a consulta:\n" + ex.Message, "BravaVan", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return null;
             }
         }

@@ -193,7 +193,7 @@ namespace BravaVan.Sage50c.Forms.Settings
                 if (cbProvider.SelectedIndex <= 0 || string.IsNullOrEmpty(idStore) || idStore == "0")
                 {
                     System.Windows.Forms.MessageBox.Show("Seleccione a loja e o provedor.", "BravaVan",
-                        MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                        MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return;
                 }
                 Save();
